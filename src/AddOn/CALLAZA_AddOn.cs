@@ -150,6 +150,11 @@ namespace CALLAZA.Base.AddOn
                 // This throws if the process was started without a connection-string argument. The
                 // catch below then shows the message and rethrows.
                 CALLAZA_m_GetSapApplication(out callaza_i_sboApplication);
+                callaza_i_sboApplication.AppEvent += CALLAZA_m_Application_AppEvent; callaza_i_bRegisteredAppEvent = true;
+                callaza_i_sboApplication.MenuEvent += CALLAZA_m_Application_MenuEvent; callaza_i_bRegisteredMenuEvent = true;
+                callaza_i_sboApplication.ItemEvent += CALLAZA_m_Application_ItemEvent; callaza_i_bRegisteredItemEvent = true;
+                callaza_i_sboApplication.FormDataEvent += CALLAZA_m_Application_FormDataEvent; callaza_i_bRegisteredFormDataEvent = true;
+                callaza_i_sboApplication.RightClickEvent += CALLAZA_m_Application_RightClickEvent; callaza_i_bRegisteredRightClickEvent = true;
                 callaza_i_sCompanyName = callaza_i_sboApplication.Company.Name;
                 callaza_i_clsBussiness = new CALLAZA_Bussiness(this);
                 // These are built from the folder paths set above. A missing messages or schema
@@ -187,7 +192,7 @@ namespace CALLAZA.Base.AddOn
                 CALLAZA_m_DeleteMenu();
                 if (callaza_i_sboApplication != null)
                 {
-                    Marshal.ReleaseComObject(callaza_i_sboApplication);
+                    if (Marshal.IsComObject(callaza_i_sboApplication)) Marshal.ReleaseComObject(callaza_i_sboApplication);
                     callaza_i_sboApplication = null;
                 }
                 MessageBox.Show(callaza_a_e.Message);
@@ -2300,7 +2305,7 @@ namespace CALLAZA.Base.AddOn
             {
                 callaza_i_sboCompany.Disconnect();
             }
-            Marshal.ReleaseComObject(callaza_i_sboCompany);
+            if (Marshal.IsComObject(callaza_i_sboCompany)) Marshal.ReleaseComObject(callaza_i_sboCompany);
             callaza_i_sboCompany = null;
             GC.Collect();
             GC.WaitForPendingFinalizers();
@@ -2433,12 +2438,12 @@ namespace CALLAZA.Base.AddOn
                 // release Sbo objects
                 if (callaza_l_clsFields != null)
                 {
-                    Marshal.ReleaseComObject(callaza_l_clsFields);
+                    if (Marshal.IsComObject(callaza_l_clsFields)) Marshal.ReleaseComObject(callaza_l_clsFields);
                     callaza_l_clsFields = null;
                 }
                 if (callaza_l_clsUserTables != null)
                 {
-                    Marshal.ReleaseComObject(callaza_l_clsUserTables);
+                    if (Marshal.IsComObject(callaza_l_clsUserTables)) Marshal.ReleaseComObject(callaza_l_clsUserTables);
                     callaza_l_clsUserTables = null;
                 }
             }
@@ -3038,7 +3043,7 @@ namespace CALLAZA.Base.AddOn
             }
             finally
             {
-                Marshal.ReleaseComObject(callaza_l_SboGuiApi);
+                if (Marshal.IsComObject(callaza_l_SboGuiApi)) Marshal.ReleaseComObject(callaza_l_SboGuiApi);
                 callaza_l_SboGuiApi = null;
             }
         }

@@ -4,10 +4,10 @@ using System.Collections;
 using SAPbobsCOM;
 
 using CALLAZA.Base.CodeListSql;
-using CALLAZA.Base.Lang;
+using CALLAZA.Base;
 using CALLAZA.Base.AddOn;
 using CALLAZA.Base.DataSupply;
-using CALLAZA.Base.Business;
+using CALLAZA.Base.Bussiness;
 using CALLAZA.Base.Record;
 
 namespace CALLAZA.Base.CodeListSql
@@ -23,7 +23,17 @@ namespace CALLAZA.Base.CodeListSql
         private long callaza_loc_lInsertingTableRowsCount = 0;
         private long callaza_loc_lInsertingTableCurrentRow = 0;
         private string callaza_loc_sInsertingCurrentTable = "";
+        private string callaza_loc_sProcessMessage = "";
 
+
+        public CALLAZA_InsertingEventArgs(long callaza_a_lInsertingProgressMaxValue
+                                           , long callaza_a_lInsertingProgressCurrentValue
+                                           , string callaza_a_sInsertingCurrentTable
+                                           , string callaza_a_sProcessMessage)
+            : this(callaza_a_lInsertingProgressMaxValue, callaza_a_lInsertingProgressCurrentValue, callaza_a_sInsertingCurrentTable, 0, 0)
+        {
+            callaza_loc_sProcessMessage = callaza_a_sProcessMessage;
+        }
 
         public CALLAZA_InsertingEventArgs(long callaza_a_lInsertingProgressMaxValue
                                            , long callaza_a_lInsertingProgressCurrentValue
@@ -57,6 +67,10 @@ namespace CALLAZA.Base.CodeListSql
         public long CALLAZA_p_InsertingTableCurrentRow
         {
             get { return callaza_loc_lInsertingTableCurrentRow; }
+        }
+        public string CALLAZA_p_ProcessMessage
+        {
+            get { return callaza_loc_sProcessMessage; }
         }
     }
 

@@ -9,8 +9,7 @@ using System.Runtime.InteropServices;
 
 using SAPbobsCOM;
 using CALLAZA.Base.DataSupply;
-using CALLAZA.Base.GeneratorCode;
-using CALLAZA.Base.SBOFormUI;
+using CALLAZA.Base.CodeListSql;
 using CALLAZA.Base.AddOn;
 using System.Collections.Generic;
 
@@ -412,7 +411,7 @@ namespace CALLAZA.Base.DBGenerSql
                 {
                     // The DI metadata object is released in finally, because only one can be used
                     // at a time.
-                    Marshal.ReleaseComObject(callaza_l_sboUserTablesMD);
+                    if (Marshal.IsComObject(callaza_l_sboUserTablesMD)) Marshal.ReleaseComObject(callaza_l_sboUserTablesMD);
                     callaza_l_sboUserTablesMD = null;
                 }
             }
@@ -539,7 +538,7 @@ namespace CALLAZA.Base.DBGenerSql
                                 // Vytvoreni objektu
                                 if (callaza_l_sboUserFieldsMD != null)
                                 {
-                                    Marshal.ReleaseComObject(callaza_l_sboUserFieldsMD);
+                                    if (Marshal.IsComObject(callaza_l_sboUserFieldsMD)) Marshal.ReleaseComObject(callaza_l_sboUserFieldsMD);
                                     callaza_l_sboUserFieldsMD = null;
                                 }
                                 callaza_l_sboUserFieldsMD = (UserFieldsMD)callaza_i_sboCompany.GetBusinessObject(BoObjectTypes.oUserFields);
@@ -622,7 +621,7 @@ namespace CALLAZA.Base.DBGenerSql
                 // *** Zruseni objektu ***
                 if (callaza_l_sboUserFieldsMD != null)
                 {
-                    Marshal.ReleaseComObject(callaza_l_sboUserFieldsMD);
+                    if (Marshal.IsComObject(callaza_l_sboUserFieldsMD)) Marshal.ReleaseComObject(callaza_l_sboUserFieldsMD);
                     callaza_l_sboUserFieldsMD = null;
                 }
             }
@@ -855,25 +854,25 @@ namespace CALLAZA.Base.DBGenerSql
                 // collection out to the tables collection.
                 if (callaza_l_sboFields != null)
                 {
-                    Marshal.ReleaseComObject(callaza_l_sboFields);
+                    if (Marshal.IsComObject(callaza_l_sboFields)) Marshal.ReleaseComObject(callaza_l_sboFields);
                     callaza_l_sboFields = null;
                 }
 
                 if (callaza_l_sboUserFields != null)
                 {
-                    Marshal.ReleaseComObject(callaza_l_sboUserFields);
+                    if (Marshal.IsComObject(callaza_l_sboUserFields)) Marshal.ReleaseComObject(callaza_l_sboUserFields);
                     callaza_l_sboUserFields = null;
                 }
 
                 if (callaza_l_sboUserTable != null)
                 {
-                    Marshal.ReleaseComObject(callaza_l_sboUserTable);
+                    if (Marshal.IsComObject(callaza_l_sboUserTable)) Marshal.ReleaseComObject(callaza_l_sboUserTable);
                     callaza_l_sboUserTable = null;
                 }
 
                 if (callaza_l_sboUserTables != null)
                 {
-                    Marshal.ReleaseComObject(callaza_l_sboUserTables);
+                    if (Marshal.IsComObject(callaza_l_sboUserTables)) Marshal.ReleaseComObject(callaza_l_sboUserTables);
                     callaza_l_sboUserTables = null;
                 }
 
@@ -1545,7 +1544,7 @@ namespace CALLAZA.Base.DBGenerSql
                         // Vytvoreni objektu
                         if (callaza_l_sboUserObjectsMD != null)
                         {
-                            Marshal.ReleaseComObject(callaza_l_sboUserObjectsMD);
+                            if (Marshal.IsComObject(callaza_l_sboUserObjectsMD)) Marshal.ReleaseComObject(callaza_l_sboUserObjectsMD);
                             callaza_l_sboUserObjectsMD = null;
                         }
                         callaza_l_sboUserObjectsMD = (UserObjectsMD)callaza_i_sboCompany.GetBusinessObject(BoObjectTypes.oUserObjectsMD);
@@ -1752,7 +1751,7 @@ namespace CALLAZA.Base.DBGenerSql
                         else // Modifikace UserObjects
                         {
                             // Uvolneni objektu
-                            Marshal.ReleaseComObject(callaza_l_sboUserObjectsMD);
+                            if (Marshal.IsComObject(callaza_l_sboUserObjectsMD)) Marshal.ReleaseComObject(callaza_l_sboUserObjectsMD);
                             callaza_l_sboUserObjectsMD = null;
 
                             // The existing find columns and form columns, and the enhanced-form
@@ -2007,7 +2006,7 @@ namespace CALLAZA.Base.DBGenerSql
                 {
                     // The last metadata object is released here even when the loop ends through an
                     // exception.
-                    Marshal.ReleaseComObject(callaza_l_sboUserObjectsMD);
+                    if (Marshal.IsComObject(callaza_l_sboUserObjectsMD)) Marshal.ReleaseComObject(callaza_l_sboUserObjectsMD);
                     callaza_l_sboUserObjectsMD = null;
                 }
             }

@@ -258,12 +258,12 @@ namespace CALLAZA.Base.UdfProcessor
             {
                 if (callaza_loc_sboValidValuesMD != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboValidValuesMD);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboValidValuesMD)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboValidValuesMD);
                     callaza_loc_sboValidValuesMD = null;
                 }
                 if (callaza_loc_sboUserFieldsMD != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboUserFieldsMD);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboUserFieldsMD)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboUserFieldsMD);
                     callaza_loc_sboUserFieldsMD = null;
                 }
             }
@@ -565,27 +565,27 @@ namespace CALLAZA.Base.UdfProcessor
             {
                 if (callaza_loc_sboUserFlds1 != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboUserFlds1);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboUserFlds1)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboUserFlds1);
                     callaza_loc_sboUserFlds1 = null;
                 }
                 if (callaza_loc_sboUserFlds2 != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboUserFlds2);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboUserFlds2)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboUserFlds2);
                     callaza_loc_sboUserFlds2 = null;
                 }
                 if (callaza_loc_sboqco != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqco);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboqco)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqco);
                     callaza_loc_sboqco = null;
                 }
                 if (callaza_loc_sboqre != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqre);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboqre)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqre);
                     callaza_loc_sboqre = null;
                 }
                 if (callaza_loc_sbofrm != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sbofrm);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sbofrm)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sbofrm);
                     callaza_loc_sbofrm = null;
                 }
             }
@@ -708,17 +708,17 @@ namespace CALLAZA.Base.UdfProcessor
             {
                 if (callaza_loc_sboqco != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqco);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboqco)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqco);
                     callaza_loc_sboqco = null;
                 }
                 if (callaza_loc_sboqre != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqre);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboqre)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqre);
                     callaza_loc_sboqre = null;
                 }
                 if (callaza_loc_sbofrm != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sbofrm);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sbofrm)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sbofrm);
                     callaza_loc_sbofrm = null;
                 }
 
@@ -836,22 +836,22 @@ namespace CALLAZA.Base.UdfProcessor
             {
                 if (callaza_loc_sboUserFlds1 != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboUserFlds1);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboUserFlds1)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboUserFlds1);
                     callaza_loc_sboUserFlds1 = null;
                 }
                 if (callaza_loc_sboUserFlds2 != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboUserFlds2);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboUserFlds2)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboUserFlds2);
                     callaza_loc_sboUserFlds2 = null;
                 }
                 if (callaza_loc_sboqco != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqco);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboqco)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqco);
                     callaza_loc_sboqco = null;
                 }
                 if (callaza_loc_sboqre != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqre);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboqre)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqre);
                     callaza_loc_sboqre = null;
                 }
             }
@@ -940,12 +940,12 @@ namespace CALLAZA.Base.UdfProcessor
             {
                 if (callaza_loc_sboqco != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqco);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboqco)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqco);
                     callaza_loc_sboqco = null;
                 }
                 if (callaza_loc_sboqre != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqre);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboqre)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboqre);
                     callaza_loc_sboqre = null;
                 }
 
