@@ -150,11 +150,6 @@ namespace CALLAZA.Base.AddOn
                 // This throws if the process was started without a connection-string argument. The
                 // catch below then shows the message and rethrows.
                 CALLAZA_m_GetSapApplication(out callaza_i_sboApplication);
-                callaza_i_sboApplication.AppEvent += CALLAZA_m_Application_AppEvent; callaza_i_bRegisteredAppEvent = true;
-                callaza_i_sboApplication.MenuEvent += CALLAZA_m_Application_MenuEvent; callaza_i_bRegisteredMenuEvent = true;
-                callaza_i_sboApplication.ItemEvent += CALLAZA_m_Application_ItemEvent; callaza_i_bRegisteredItemEvent = true;
-                callaza_i_sboApplication.FormDataEvent += CALLAZA_m_Application_FormDataEvent; callaza_i_bRegisteredFormDataEvent = true;
-                callaza_i_sboApplication.RightClickEvent += CALLAZA_m_Application_RightClickEvent; callaza_i_bRegisteredRightClickEvent = true;
                 callaza_i_sCompanyName = callaza_i_sboApplication.Company.Name;
                 callaza_i_clsBussiness = new CALLAZA_Bussiness(this);
                 // These are built from the folder paths set above. A missing messages or schema
@@ -184,6 +179,11 @@ namespace CALLAZA.Base.AddOn
                 // client's licence information form, when such a licence exists.
                 CALLAZA_m_GetSboLicence(true);
                 CALLAZA_m_HandleVseobecneNastavenia();
+                callaza_i_sboApplication.AppEvent += CALLAZA_m_Application_AppEvent; callaza_i_bRegisteredAppEvent = true;
+                callaza_i_sboApplication.MenuEvent += CALLAZA_m_Application_MenuEvent; callaza_i_bRegisteredMenuEvent = true;
+                callaza_i_sboApplication.ItemEvent += CALLAZA_m_Application_ItemEvent; callaza_i_bRegisteredItemEvent = true;
+                callaza_i_sboApplication.FormDataEvent += CALLAZA_m_Application_FormDataEvent; callaza_i_bRegisteredFormDataEvent = true;
+                callaza_i_sboApplication.RightClickEvent += CALLAZA_m_Application_RightClickEvent; callaza_i_bRegisteredRightClickEvent = true;
             }
             catch (Exception callaza_a_e)
             {

@@ -17,7 +17,6 @@ namespace SAPbobsCOM
             @"|CONVERT\s*\(\s*DATETIME\s*,\s*N?'(?<d>[^']*)'\s*(?:,\s*(?<st>\d+)\s*)?\)" +
             @"|OBJECT_ID\s*\(\s*N?'(?<o>[^']*)'\s*\)" +
             @"|OBJECTPROPERTY\s*\(\s*(?<i>[\w.\[\]]+)\s*,\s*N?'(?<p>\w+)'\s*\)" +
-            @"|\bISNULL\b|\bGETDATE\s*\(\s*\)" +
             @"|(?<![\w\]])N(?=')|\[dbo\]\.|\bdbo\.|\b(?:NON)?CLUSTERED\b|\bWITH\s*\([^)]*\)|\bON\s+\[PRIMARY\]", O);
 
         // Runs one statement on the company database and returns its rows.
@@ -48,12 +47,6 @@ namespace SAPbobsCOM
             {
                 s = "DROP INDEX [" + m.Groups[1].Value.Trim().Trim('[', ']') + "]";
             }
-            // SELECT TOP n ... -> SELECT ... LIMIT n
-            m = Regex.Match(s, @"^SELECT\s+TOP\s*\(?\s*(\d+)\s*\)?\s+(.*)$", O);
-            if (m.Success)
-            {
-                s = "SELECT " + m.Groups[2].Value + " LIMIT " + m.Groups[1].Value;
-            }
             return c.Rows(Tokens.Replace(s, Token), out names);
         }
 
@@ -78,12 +71,8 @@ namespace SAPbobsCOM
                 string t = m.Groups["p"].Value.Equals("IsProcedure", StringComparison.OrdinalIgnoreCase) ? "P" : "FN";
                 return "(" + m.Groups["i"].Value + " IN (SELECT id FROM sysobjects WHERE type = '" + t + "'))";
             }
-            if (m.Value.Equals("ISNULL", StringComparison.OrdinalIgnoreCase))
-            {
-                return "IFNULL";
-            }
-            // N prefix, dbo qualifiers and SQL Server index options go; GETDATE() is local time.
-            return m.Value.StartsWith("GETDATE", StringComparison.OrdinalIgnoreCase) ? "datetime('now', 'localtime')" : "";
+            // N prefix, dbo qualifiers and SQL Server index options go.
+            return "";
         }
 
         // [dbo].[NAME] -> NAME
