@@ -1081,10 +1081,12 @@ namespace CALLAZA.Base.CodeListSql
 			// new.
 			if (callaza_a_clsDataSupply.CALLAZA_p_Rows.Count > 0)
 			{
-				// The key column is derived from the raw table name, not the cut one, and the same
-				// name must exist as a column in the XML table, or the lookup on the next lines
-				// fails.
-				string callaza_loc_sColumnName = CALLAZA_m_GetValidColumnName(callaza_a_dtCodeList.TableName);
+				// The key column is derived from the cut table name, as in the SELECT of the stored
+				// keys, and the same name must exist as a column in the XML table, or the lookup on
+				// the next lines fails.
+				string callaza_loc_sTableName = callaza_a_dtCodeList.TableName;
+				CALLAZA_m_GetValidTableName(ref callaza_loc_sTableName);
+				string callaza_loc_sColumnName = CALLAZA_m_GetValidColumnName(callaza_loc_sTableName);
 
 				foreach (CALLAZA_Row callaza_loc_oRow in callaza_a_clsDataSupply.CALLAZA_p_Rows)
 				{
