@@ -159,6 +159,8 @@ namespace CALLAZA.Base.DBGenerSql
             // Nasteveni business logiky
             bool callaza_l_bChyby;
             callaza_a_sErrorMessage = "";
+            // Each step's text goes out only when it failed, so a later step that succeeds does not clear it.
+            string callaza_l_sErrorMessage;
             try
             {
                 // Uvolneni pameti
@@ -176,15 +178,21 @@ namespace CALLAZA.Base.DBGenerSql
                 // Vytvoreni systemovych funkci
                 if (callaza_a_dsClassDataset.Tables.Contains("function"))
                 {
-                    if (!CALLAZA_m_CreateFunctions(callaza_a_dsClassDataset, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, out callaza_a_sErrorMessage))
+                    if (!CALLAZA_m_CreateFunctions(callaza_a_dsClassDataset, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, out callaza_l_sErrorMessage))
+                    {
                         callaza_l_bChyby = false;
+                        callaza_a_sErrorMessage = callaza_l_sErrorMessage;
+                    }
                 }
 
                 // Vytvoreni systemovych indexu
                 if (callaza_a_dsClassDataset.Tables.Contains("index"))
                 {
-                    if (!CALLAZA_m_CreateIndexes(callaza_a_dsClassDataset, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, out callaza_a_sErrorMessage))
+                    if (!CALLAZA_m_CreateIndexes(callaza_a_dsClassDataset, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, out callaza_l_sErrorMessage))
+                    {
                         callaza_l_bChyby = false;
+                        callaza_a_sErrorMessage = callaza_l_sErrorMessage;
+                    }
                 }
 
                 // Storno, zruseni create!
