@@ -121,12 +121,13 @@ namespace CALLAZA.Base.Tests
         public List<string> Boxes = new List<string>();
         public Func<System.Windows.Forms.Form, bool> Answer;
         private volatile bool stop;
+        private Thread watcher;
 
         public Desk()
         {
-            Thread t = new Thread(Watch);
-            t.IsBackground = true;
-            t.Start();
+            watcher = new Thread(Watch);
+            watcher.IsBackground = true;
+            watcher.Start();
         }
 
         private void Watch()
@@ -163,7 +164,7 @@ namespace CALLAZA.Base.Tests
 
         public string Text { get { lock (Boxes) return string.Join("\n", Boxes); } }
 
-        public void Dispose() { stop = true; }
+        public void Dispose() { stop = true; watcher.Join(); }
     }
 
     internal static class FormsExtensions

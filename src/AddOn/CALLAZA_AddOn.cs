@@ -3250,7 +3250,7 @@ namespace CALLAZA.Base.AddOn
                     callaza_l_asLicenceDeviceDirs = Directory.GetDirectories(callaza_l_sLicenceDeviceRoot);
                     foreach (string callaza_l_sLicenceDeviceDir in callaza_l_asLicenceDeviceDirs)
                     {
-                        if (callaza_l_sLicenceDeviceDir != callaza_l_sLicenceDeviceRoot + @"\" + callaza_i_sReportsDirectorySrc && callaza_l_sLicenceDeviceDir != callaza_l_sLicenceDeviceRoot + @"\" + callaza_i_sAddOnVersion.Replace(".", "_"))
+                        if (Path.GetFileName(callaza_l_sLicenceDeviceDir) != callaza_i_sReportsDirectorySrc && Path.GetFileName(callaza_l_sLicenceDeviceDir) != callaza_i_sAddOnVersion.Replace(".", "_"))
                         {
                             callaza_l_arlDestDirs.Add(callaza_l_sLicenceDeviceDir);
                         }

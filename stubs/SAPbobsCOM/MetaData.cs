@@ -357,82 +357,50 @@ namespace SAPbobsCOM
         }
     }
 
-    public class UserObjectMD_ChildTables
+    // The line collections of a user-defined object: Add appends a line, SetCurrentLine picks one.
+    public class UserObjectMD_Lines
     {
         internal Lines l = new Lines();
 
+        public void Add()
+        {
+            l.Add();
+        }
+
+        public void SetCurrentLine(int LineNum)
+        {
+            l.N = LineNum;
+        }
+    }
+
+    public class UserObjectMD_ChildTables : UserObjectMD_Lines
+    {
         public string TableName { get { return l.S(); } set { l.P(value); } }
         public string LogTableName { get { return l.S(); } set { l.P(value); } }
-
-        public void Add()
-        {
-            l.Add();
-        }
-
-        public void SetCurrentLine(int LineNum)
-        {
-            l.N = LineNum;
-        }
     }
 
-    public class UserObjectMD_FindColumns
+    public class UserObjectMD_FindColumns : UserObjectMD_Lines
     {
-        internal Lines l = new Lines();
-
         public string ColumnAlias { get { return l.S(); } set { l.P(value); } }
         public string ColumnDescription { get { return l.S(); } set { l.P(value); } }
-
-        public void Add()
-        {
-            l.Add();
-        }
-
-        public void SetCurrentLine(int LineNum)
-        {
-            l.N = LineNum;
-        }
     }
 
-    public class UserObjectMD_FormColumns
+    public class UserObjectMD_FormColumns : UserObjectMD_Lines
     {
-        internal Lines l = new Lines();
-
         public int SonNumber { get { return l.I(); } set { l.P(value); } }
         public string FormColumnAlias { get { return l.S(); } set { l.P(value); } }
         public string FormColumnDescription { get { return l.S(); } set { l.P(value); } }
         public BoYesNoEnum Editable { get { return l.Y(); } set { l.PY(value); } }
-
-        public void Add()
-        {
-            l.Add();
-        }
-
-        public void SetCurrentLine(int LineNum)
-        {
-            l.N = LineNum;
-        }
     }
 
-    public class UserObjectMD_EnhancedFormColumns
+    public class UserObjectMD_EnhancedFormColumns : UserObjectMD_Lines
     {
-        internal Lines l = new Lines();
-
         public int ChildNumber { get { return l.I(); } set { l.P(value); } }
         public int ColumnNumber { get { return l.I(); } set { l.P(value); } }
         public string ColumnAlias { get { return l.S(); } set { l.P(value); } }
         public string ColumnDescription { get { return l.S(); } set { l.P(value); } }
         public BoYesNoEnum Editable { get { return l.Y(); } set { l.PY(value); } }
         public BoYesNoEnum ColumnIsUsed { get { return l.Y(); } set { l.PY(value); } }
-
-        public void Add()
-        {
-            l.Add();
-        }
-
-        public void SetCurrentLine(int LineNum)
-        {
-            l.N = LineNum;
-        }
     }
 
     public class QueryCategories
