@@ -11,33 +11,6 @@ using Xunit;
 
 namespace CALLAZA.Base.Tests
 {
-    /// <summary>Creates a user table and its fields through the DI metadata objects, as an add-on does.</summary>
-    internal static class Structure
-    {
-        public static void Table(Company c, string name, params string[] fields)
-        {
-            UserTablesMD t = (UserTablesMD)c.GetBusinessObject(BoObjectTypes.oUserTables);
-            t.TableName = name;
-            t.TableDescription = name;
-            Assert.Equal(0, t.Add());
-            Fields(c, "@" + name, fields);
-        }
-
-        public static void Fields(Company c, string table, params string[] fields)
-        {
-            foreach (string f in fields)
-            {
-                UserFieldsMD u = (UserFieldsMD)c.GetBusinessObject(BoObjectTypes.oUserFields);
-                u.TableName = table;
-                u.Name = f;
-                u.Description = f;
-                u.Type = BoFieldTypes.db_Alpha;
-                u.EditSize = 100;
-                Assert.Equal(0, u.Add());
-            }
-        }
-    }
-
     public class BusinessTests
     {
         [Fact]

@@ -49,11 +49,11 @@ namespace CALLAZA.Base.Tests
                 File.WriteAllText(Path.Combine(host.Dir, "CodeList", "NOLNG.xml"), File.ReadAllText(xml).Replace(" LngSpec=\"EN\"", ""));
                 cl.CALLAZA_p_SelectVERLanguage = Ver;
 
-                Assert.Equal("[MessageBox] The add-on version record is missing or not unique.", Shown(() => cl.CALLAZA_m_InsertCodeListToSQL(xml)));
+                Assert.Equal("[MessageBox] The add-on version record is missing or not unique.", Host.Printed(() => cl.CALLAZA_m_InsertCodeListToSQL(xml)).Trim());
                 host.Sql("INSERT INTO [@CALLAZA_VER] (Code, Name, U_CALLAZA_VER, U_CALLAZA_LNGM) VALUES ('V1', 'V1', 'TST', 'SK')");
-                Assert.Equal("[MessageBox] The code list language does not match the add-on language SK.", Shown(() => cl.CALLAZA_m_InsertCodeListToSQL(xml)));
+                Assert.Equal("[MessageBox] The code list language does not match the add-on language SK.", Host.Printed(() => cl.CALLAZA_m_InsertCodeListToSQL(xml)).Trim());
                 host.Sql("UPDATE [@CALLAZA_VER] SET U_CALLAZA_LNGM = 'EN'");
-                Assert.Equal("[MessageBox] The code list has no language (LngSpec).", Shown(() => cl.CALLAZA_m_InsertCodeListToSQL(noLng)));
+                Assert.Equal("[MessageBox] The code list has no language (LngSpec).", Host.Printed(() => cl.CALLAZA_m_InsertCodeListToSQL(noLng)).Trim());
 
                 Assert.Equal("", Rows(host, "CALLAZA_CUNIT") + Rows(host, "CALLAZA_CTYPE"));
                 Assert.False(cl.CALLAZA_p_InsertCodeListOK);
@@ -108,9 +108,9 @@ namespace CALLAZA.Base.Tests
             File.Copy(Path.Combine(data, "CALLAZA_CL.xml"), Path.Combine(host.Dir, "CodeList", "CALLAZA_CL.xml"));
             File.Copy(Path.Combine(data, "CALLAZA_CL.xsd"), Path.Combine(host.Dir, "Schema", "CALLAZA_CL.xsd"));
             Company company = host.AddOn.CALLAZA_p_SboCompany;
-            Table(company, "CALLAZA_CUNIT", "AUNIT", "NQTY", "FRATE", "DDATE", "ACALLAZA");
-            Table(company, "CALLAZA_CTYPE");
-            Table(company, "CALLAZA_VER", "AVER", "ALNGM");
+            Structure.Table(company, "CALLAZA_CUNIT", "A:CALLAZA_UNIT", "N:CALLAZA_QTY", "F:CALLAZA_RATE", "D:CALLAZA_DATE", "A:CALLAZA_CALLAZA");
+            Structure.Table(company, "CALLAZA_CTYPE");
+            Structure.Table(company, "CALLAZA_VER", "CALLAZA_VER", "CALLAZA_LNGM");
             CALLAZA_CodeListSQL cl = new CALLAZA_CodeListSQL(host.AddOn, company, host.AddOn.CALLAZA_p_SchemaDirectoryPath + "CALLAZA_CL.xsd");
             cl.callaza_Inserting += (s, e) => events.Add(e.CALLAZA_p_InsertingCurrentTable + " " + e.CALLAZA_p_InsertingProgressCurrentValue + "/" + e.CALLAZA_p_InsertingProgressMaxValue
                                                          + " " + e.CALLAZA_p_InsertingTableCurrentRow + "/" + e.CALLAZA_p_InsertingTableRowsCount);
@@ -118,46 +118,10 @@ namespace CALLAZA.Base.Tests
             return cl;
         }
 
-        // A user table with fields given as type letter (BoFieldTypes: A, M, N, D, F) and name after CALLAZA_.
-        static void Table(Company company, string name, params string[] fields)
-        {
-            UserTablesMD table = (UserTablesMD)company.GetBusinessObject(BoObjectTypes.oUserTables);
-            table.TableName = name;
-            table.TableDescription = name;
-            Assert.Equal(0, table.Add());
-            foreach (string f in fields)
-            {
-                UserFieldsMD field = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
-                field.TableName = "@" + name;
-                field.Name = "CALLAZA_" + f.Substring(1);
-                field.Description = f;
-                field.Type = (BoFieldTypes)"AMNDF".IndexOf(f[0]);
-                field.EditSize = 20;
-                Assert.Equal(0, field.Add());
-            }
-        }
-
         static string Rows(Host host, string table)
         {
             DataTable dt = host.AddOn.CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable("SELECT * FROM [@" + table + "] ORDER BY Code");
             return string.Join(" ", dt.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
-        }
-
-        // What the client's message box shows (the stand-in prints it).
-        static string Shown(Action action)
-        {
-            TextWriter was = Console.Out;
-            StringWriter text = new StringWriter();
-            Console.SetOut(text);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(was);
-            }
-            return text.ToString().Trim();
         }
     }
 }

@@ -6,7 +6,9 @@ using System.Threading;
 using CALLAZA.Base.AddOn;
 using CALLAZA.Base.Form;
 using CALLAZA.Base.Menu;
+using SAPbobsCOM;
 using SAPbouiCOM;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -104,11 +106,51 @@ namespace CALLAZA.Base.Tests
             return AddOn.CALLAZA_p_Bussiness.CALLAZA_m_GetFirstValueFromRecord(sql);
         }
 
+        /// <summary>Runs the action and returns what it printed: the client's message boxes and status bar.</summary>
+        public static string Printed(Action action)
+        {
+            TextWriter was = Console.Out;
+            StringWriter text = new StringWriter();
+            Console.SetOut(text);
+            try { action(); } finally { Console.SetOut(was); }
+            return text.ToString();
+        }
+
         public void Dispose()
         {
             User.Dispose();
             SAPbouiCOM.Application.Stop();
             try { Directory.Delete(Dir, true); } catch { }
+        }
+    }
+
+    /// <summary>
+    /// Creates a user table and its fields through the DI metadata objects, as an add-on does; a field is
+    /// alphanumeric, or "T:NAME" with T the type letter (BoFieldTypes: A, M, N, D, F).
+    /// </summary>
+    internal static class Structure
+    {
+        public static void Table(SAPbobsCOM.Company c, string name, params string[] fields)
+        {
+            UserTablesMD t = (UserTablesMD)c.GetBusinessObject(BoObjectTypes.oUserTables);
+            t.TableName = name;
+            t.TableDescription = name;
+            Assert.Equal(0, t.Add());
+            Fields(c, "@" + name, fields);
+        }
+
+        public static void Fields(SAPbobsCOM.Company c, string table, params string[] fields)
+        {
+            foreach (string f in fields)
+            {
+                UserFieldsMD u = (UserFieldsMD)c.GetBusinessObject(BoObjectTypes.oUserFields);
+                u.TableName = table;
+                u.Name = f.Substring(f.IndexOf(':') + 1);
+                u.Description = u.Name;
+                u.Type = f.Contains(":") ? (BoFieldTypes)"AMNDF".IndexOf(f[0]) : BoFieldTypes.db_Alpha;
+                u.EditSize = 254;
+                Assert.Equal(0, u.Add());
+            }
         }
     }
 

@@ -26,21 +26,7 @@ namespace CALLAZA.Base.Tests
         /// <summary>The settings table [@CALLAZA_TSNAS] as an add-on creates it, with its row '1'.</summary>
         private static void SettingsTable(Host host)
         {
-            SAPbobsCOM.Company company = host.AddOn.CALLAZA_p_SboCompany;
-            UserTablesMD table = (UserTablesMD)company.GetBusinessObject(BoObjectTypes.oUserTables);
-            table.TableName = "CALLAZA_TSNAS";
-            table.TableDescription = "Settings";
-            Assert.Equal(0, table.Add());
-            foreach (string name in new[] { "CALLAZA_OUT", "CALLAZA_WLIC", "CALLAZA_LIC", "CALLAZA_LICF" })
-            {
-                UserFieldsMD field = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
-                field.TableName = "@CALLAZA_TSNAS";
-                field.Name = name;
-                field.Description = name;
-                field.Type = BoFieldTypes.db_Alpha;
-                field.EditSize = 254;
-                Assert.Equal(0, field.Add());
-            }
+            Structure.Table(host.AddOn.CALLAZA_p_SboCompany, "CALLAZA_TSNAS", "CALLAZA_OUT", "CALLAZA_WLIC", "CALLAZA_LIC", "CALLAZA_LICF");
             host.Sql("INSERT INTO [@CALLAZA_TSNAS] (Code, Name, U_CALLAZA_WLIC) VALUES ('1', '1', '30')");
         }
 
@@ -92,7 +78,7 @@ namespace CALLAZA.Base.Tests
                 File.WriteAllText(company, "a longer key from before");
                 File.WriteAllText(Path.Combine(host.Dir, "CALLAZA_TEST.lic"), "old key");
                 File.WriteAllText(Path.Combine(host.Dir, "CALLAZA_TEST.lsb"), "");
-                Assert.Equal("", MessagesTests.Boxes(() => host.AddOn.CALLAZA_m_RegistryLicenceKeyFile("new key")));
+                Assert.Equal("", Host.Printed(() => host.AddOn.CALLAZA_m_RegistryLicenceKeyFile("new key")));
                 Assert.Equal("new key", File.ReadAllText(company));
                 Assert.False(File.Exists(Path.Combine(host.Dir, "CALLAZA_TEST.lic")));
                 Assert.False(File.Exists(Path.Combine(host.Dir, "CALLAZA_TEST.lsb")));
@@ -110,7 +96,7 @@ namespace CALLAZA.Base.Tests
                 DataRow[] moduls = null;
                 bool ok = false;
                 // without the settings table there is nothing to store and nothing fails
-                Assert.Equal("", MessagesTests.Boxes(() =>
+                Assert.Equal("", Host.Printed(() =>
                 {
                     ok = a.CALLAZA_m_ParseLicenceDFL(Path.Combine(Data, "Licence.xml"), form, out version, out moduls);
                     Assert.Equal("9.1", version);
@@ -150,7 +136,7 @@ namespace CALLAZA.Base.Tests
                 SAPbouiCOM.Form form = LicenceForm(host);
                 string version = null;
                 DataRow[] moduls;
-                string shown = MessagesTests.Boxes(() =>
+                string shown = Host.Printed(() =>
                     Assert.False(a.CALLAZA_m_ParseLicenceDFL(Path.Combine(Data, "Licence_other.xml"), form, out version, out moduls)));
                 Assert.Equal("8.80.02.01", version);
                 Assert.Equal("[MessageBox] " + string.Join("\r\n", Msg("CALLAZA_m_ParseLicenceDFL_02"), Msg("CALLAZA_m_ParseLicenceDFL_03"),
@@ -159,11 +145,11 @@ namespace CALLAZA.Base.Tests
                 Assert.Equal("", a.CALLAZA_p_DFLicenceTo);
                 Assert.Equal("", ((SAPbouiCOM.EditText)form.Items.Item("CALLAZA_ELIC").Specific).Value);
 
-                shown = MessagesTests.Boxes(() =>
+                shown = Host.Printed(() =>
                     Assert.False(a.CALLAZA_m_ParseLicenceDFL(Path.Combine(Data, "Licence_part.xml"), form, out version, out moduls)));
                 Assert.Equal("[MessageBox] " + Msg("CALLAZA_m_ParseLicenceDFL_01") + Environment.NewLine, shown);
 
-                shown = MessagesTests.Boxes(() =>
+                shown = Host.Printed(() =>
                     Assert.False(a.CALLAZA_m_ParseLicenceDFL(Path.Combine(Data, "LIC_FORM.srf"), form, out version, out moduls)));
                 Assert.Contains("CALLAZA_AddOn :: ParseLicenceDFL :: ", shown);
             }
@@ -190,12 +176,12 @@ namespace CALLAZA.Base.Tests
                 Assert.True(a.CALLAZA_m_ParseLicenceDFL(Path.Combine(Data, "Licence.xml"), form, out version, out moduls));
                 a.CALLAZA_m_RegistryLicenceKeyDB();
                 a.CALLAZA_m_RegistryLicenceKeyDB2("not a key");
-                Assert.Equal("", MessagesTests.Boxes(() => Assert.False(a.CALLAZA_m_VerifyLicences())));
+                Assert.Equal("", Host.Printed(() => Assert.False(a.CALLAZA_m_VerifyLicences())));
                 Assert.Equal("", a.CALLAZA_p_DFLicenceFrom + a.CALLAZA_p_DFLicenceTo + a.CALLAZA_p_DFLicenceACOD + a.CALLAZA_p_DFLicenceICO);
 
                 // then the earlier licences are read
                 host.Sql("INSERT INTO [@CALLAZA_TSNAS] (Code, Name, U_CALLAZA_LICF, U_CALLAZA_LIC) VALUES ('2', '2', 'not a key', 'not-a-record')");
-                string shown = MessagesTests.Boxes(() => Assert.False(a.CALLAZA_m_VerifyLicences()));
+                string shown = Host.Printed(() => Assert.False(a.CALLAZA_m_VerifyLicences()));
                 Assert.Contains("CALLAZA_AddOn :: VerifyLicences :: ", shown);
             }
         }

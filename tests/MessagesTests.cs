@@ -7,22 +7,12 @@ namespace CALLAZA.Base.Tests
 {
     public class MessagesTests
     {
-        /// <summary>Runs the action and returns what the client's message boxes showed meanwhile.</summary>
-        internal static string Boxes(Action act)
-        {
-            TextWriter old = Console.Out;
-            StringWriter w = new StringWriter();
-            Console.SetOut(w);
-            try { act(); } finally { Console.SetOut(old); }
-            return w.ToString();
-        }
-
         [Fact]
         public void LookupsFindTheAddOnsAndTheLibrarysMessages()
         {
             using (Host host = new Host())
             {
-                string shown = Boxes(() =>
+                string shown = Host.Printed(() =>
                 {
                     Assert.Equal("Test form", CALLAZA_Lang.CALLAZA_m_GetErrMsgForm("TST", "TST_FORM", "title"));
                     Assert.Equal("Test form", CALLAZA_Lang.CALLAZA_m_GetErrMsgForm("TST_FORM", "title"));
@@ -35,10 +25,10 @@ namespace CALLAZA.Base.Tests
                 Assert.Equal("", shown);
 
                 // an add-on code never registered gives the id back, without a warning
-                Assert.Equal("", Boxes(() => Assert.Equal("title", CALLAZA_Lang.CALLAZA_m_GetErrMsgForm("NONE", "TST_FORM", "title"))));
+                Assert.Equal("", Host.Printed(() => Assert.Equal("title", CALLAZA_Lang.CALLAZA_m_GetErrMsgForm("NONE", "TST_FORM", "title"))));
 
                 // a missing entry: a warning, and "" instead of the id
-                shown = Boxes(() =>
+                shown = Host.Printed(() =>
                 {
                     Assert.Equal("", CALLAZA_Lang.CALLAZA_m_GetErrMsgForm("TST", "TST_FORM", "nothing"));
                     Assert.Equal("", CALLAZA_Lang.CALLAZA_m_GetErrMsgBaseBusiness("CALLAZA_AddOn", "nothing"));
@@ -47,7 +37,7 @@ namespace CALLAZA.Base.Tests
                 Assert.Contains("Message: business/msg/lng: CALLAZA_AddOn/nothing/EN not found !", shown);
 
                 // an id that breaks the filter is reported as a bad messages file
-                shown = Boxes(() => Assert.Equal("", CALLAZA_Lang.CALLAZA_m_GetErrMsgMenu("TST_MAIN", "it's")));
+                shown = Host.Printed(() => Assert.Equal("", CALLAZA_Lang.CALLAZA_m_GetErrMsgMenu("TST_MAIN", "it's")));
                 Assert.Contains("Messages file format invalid", shown);
 
                 // a second add-on with the same code: the lookups without the code read its file,
@@ -89,13 +79,13 @@ namespace CALLAZA.Base.Tests
             {
                 string file = Path.Combine(host.Dir, "Messages", "CALLAZA_Messages.xml");
                 File.WriteAllText(file, "<messages><form uid=\"TST_FORM\">");
-                string shown = Boxes(() => host.AddOn = new TestAddOn(host.Dir));
+                string shown = Host.Printed(() => host.AddOn = new TestAddOn(host.Dir));
                 Assert.Contains(@"\Messages\CALLAZA_Messages.xml !", shown);
                 Assert.Equal("title", CALLAZA_Lang.CALLAZA_m_GetErrMsgForm("TST_FORM", "title"));
 
                 // a missing file is no error: nothing shown, the ids come back
                 File.Delete(file);
-                Assert.Equal("", Boxes(() => new TestAddOn(host.Dir)));
+                Assert.Equal("", Host.Printed(() => new TestAddOn(host.Dir)));
                 Assert.Equal("open", CALLAZA_Lang.CALLAZA_m_GetErrMsgMenu("TST_MAIN", "open"));
             }
         }

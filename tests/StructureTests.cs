@@ -43,16 +43,6 @@ namespace CALLAZA.Base.Tests
             return string.Join(";", host.AddOn.CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(sql).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
         }
 
-        /// <summary>Runs a and returns what it printed (the client's message boxes).</summary>
-        internal static string Out(Action a)
-        {
-            TextWriter o = Console.Out;
-            StringWriter w = new StringWriter();
-            Console.SetOut(w);
-            try { a(); } finally { Console.SetOut(o); }
-            return w.ToString();
-        }
-
         [Fact]
         public void CompanyStructureIsCreatedUpdatedLoggedAndCancelled()
         {
@@ -93,7 +83,7 @@ namespace CALLAZA.Base.Tests
                 CALLAZA_DBGenerSQL g = Gener(host, msgs, ref log);
                 g.callaza_Inserting += (s, e) => g.CALLAZA_p_Storno = true;
                 bool ok = true;
-                string shown = Out(() => ok = g.CALLAZA_m_DBGenerCompany(ds, 8, ref n));
+                string shown = Host.Printed(() => ok = g.CALLAZA_m_DBGenerCompany(ds, 8, ref n));
                 Assert.False(ok);
                 Assert.Single(msgs);
                 Assert.Contains("[MessageBox] Generation cancelled by the user.", shown);
@@ -143,7 +133,7 @@ namespace CALLAZA.Base.Tests
                 ds.Tables["procedure"].Rows[0]["content"] = "CREATE PROCEDUR [dbo].[TS_PROC] AS SELECT 1";
                 msgs.Clear();
                 bool ok = true;
-                string shown = Out(() => ok = Gener(host, msgs, ref log).CALLAZA_m_DBGenerStoredProcedures(ds, 3, ref n, out err));
+                string shown = Host.Printed(() => ok = Gener(host, msgs, ref log).CALLAZA_m_DBGenerStoredProcedures(ds, 3, ref n, out err));
                 Assert.False(ok);
                 Assert.Equal(new[] { "7 {TS_PROC}" + D + "error", "8 {TS_FUNC}" + D + "created", "9 {TS_IX}" + D + "created" }, msgs);
                 Assert.Equal(" near \"PROCEDUR\": syntax error", err);

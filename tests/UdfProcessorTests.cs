@@ -20,7 +20,7 @@ namespace CALLAZA.Base.Tests
 
         static string Run(Host host, string xml)
         {
-            return StructureTests.Out(() => new CALLAZA_UdfProcessor(host.AddOn.CALLAZA_p_Bussiness).CALLAZA_m_StartUdfProcessing(xml, Path.Combine(Data, "CodeListUdf.xsd")));
+            return Host.Printed(() => new CALLAZA_UdfProcessor(host.AddOn.CALLAZA_p_Bussiness).CALLAZA_m_StartUdfProcessing(xml, Path.Combine(Data, "CodeListUdf.xsd")));
         }
 
         [Fact]
