@@ -69,11 +69,11 @@ namespace CALLAZA.Base.Tests
                 TestForm child = Open(host, "TST_FORM", parent, true);
                 At(child, 116, 216);
                 parent.CALLAZA_p_SboForm.Select();
-                Assert.False(host.Client.UserItemEvent(parent.CALLAZA_p_FormUID, "txtName", BoEventTypes.et_CLICK));
+                Assert.False(host.Client.UserItemEvent(parent.CALLAZA_p_FormUID, BoEventTypes.et_CLICK));
                 Assert.Empty(parent.Events);
                 Assert.Same(child.CALLAZA_p_SboForm, host.Client.Forms.ActiveForm);
                 child.CALLAZA_p_SboForm.Close();
-                Assert.True(host.Client.UserItemEvent(parent.CALLAZA_p_FormUID, "txtName", BoEventTypes.et_CLICK));
+                Assert.True(host.Client.UserItemEvent(parent.CALLAZA_p_FormUID, BoEventTypes.et_CLICK));
                 Assert.Contains("item et_CLICK True", parent.Events);
                 // near the desktop's corner the child is pulled back 64 px inside (1280 x 1024)
                 parent.CALLAZA_p_SboForm.Left = 1000;
@@ -195,9 +195,9 @@ namespace CALLAZA.Base.Tests
                 string uid = form.CALLAZA_p_FormUID;
                 host.Client.ActivateMenuItem("1281");
                 host.Client.ActivateMenuItem("1284");
-                host.Client.UserItemEvent(uid, "txtName", BoEventTypes.et_ITEM_PRESSED);
+                host.Client.UserItemEvent(uid, BoEventTypes.et_ITEM_PRESSED);
                 host.Client.UserFormDataEvent(uid, BoEventTypes.et_FORM_DATA_ADD);
-                host.Client.UserRightClick(uid, "txtName");
+                host.Client.UserRightClick(uid);
                 form.CALLAZA_p_SboForm.Close();
                 Assert.Equal(new[] { "toolbar 1281", "toolbar 1281", "sysmenu 1284", "sysmenu 1284",
                                      "item et_ITEM_PRESSED True", "item et_ITEM_PRESSED False", "data " + uid, "data " + uid,
@@ -221,9 +221,9 @@ namespace CALLAZA.Base.Tests
                 Assert.StartsWith("F_", main);
                 host.Client.ActivateMenuItem("1281");
                 host.Client.ActivateMenuItem("CALLAZA_1292");
-                host.Client.UserItemEvent(main, "1", BoEventTypes.et_CLICK);
+                host.Client.UserItemEvent(main, BoEventTypes.et_CLICK);
                 host.Client.UserFormDataEvent(main, BoEventTypes.et_FORM_DATA_LOAD);
-                host.Client.UserRightClick(main, "1");
+                host.Client.UserRightClick(main);
                 Assert.Equal(new[] { "toolbar 1281", "toolbar 1281", "sysmenu CALLAZA_1292", "sysmenu CALLAZA_1292",
                                      "item et_CLICK True", "item et_CLICK False", "data " + main, "data " + main,
                                      "rightclick " + main, "rightclick " + main },

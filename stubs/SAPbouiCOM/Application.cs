@@ -4,8 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using System.Security;
-using System.Text;
 using System.Xml;
 
 namespace SAPbouiCOM
@@ -41,7 +39,6 @@ namespace SAPbouiCOM
         internal readonly List<MenuItem> RootMenus = new List<MenuItem>();
         private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private int formCounter;
-        private string lastBatch = "";
 
         #region Host side
         /// <summary>
@@ -123,28 +120,23 @@ namespace SAPbouiCOM
         {
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(XmlStr);
-            StringBuilder res = new StringBuilder("<Result>");
-            lastBatch = "";
             foreach (XmlElement x in doc.SelectNodes("/Application/forms/action[@type='add']/form"))
             {
                 Form f = new Form(this, x);
                 Forms.Add(f);
-                res.Append("<form uid=\"" + SecurityElement.Escape(f.UniqueID) + "\" action=\"add\"/>");
             }
             foreach (XmlElement a in doc.SelectNodes("/Application/Menus/action"))
             {
-                LoadMenus(a, null, res);
+                LoadMenus(a, null);
             }
-            lastBatch = res + "</Result>";
         }
 
-        private void LoadMenus(XmlElement action, Menus into, StringBuilder res)
+        private void LoadMenus(XmlElement action, Menus into)
         {
             string type = action.GetAttribute("type");
             foreach (XmlElement m in action.SelectNodes("Menu"))
             {
                 string uid = m.GetAttribute("UniqueID");
-                res.Append("<menu uid=\"" + SecurityElement.Escape(uid) + "\" action=\"" + SecurityElement.Escape(type) + "\"/>");
                 if (type == "delete")
                 {
                     Menus.RemoveEx(uid);
@@ -156,16 +148,11 @@ namespace SAPbouiCOM
                     int pos;
                     if (!int.TryParse(m.GetAttribute("Position"), out pos)) pos = -1;
                     MenuItem mi = to.Add(uid, m.GetAttribute("String"), m.GetAttribute("Checked") == "1", pos);
-                    foreach (XmlElement a in m.SelectNodes("Menus/action")) LoadMenus(a, mi.SubMenus, res);
+                    foreach (XmlElement a in m.SelectNodes("Menus/action")) LoadMenus(a, mi.SubMenus);
                 }
             }
         }
 
-        /// <summary>What the last LoadBatchActions did: a form or menu element per object, with its action.</summary>
-        public string GetLastBatchResults()
-        {
-            return lastBatch;
-        }
         #endregion
 
         #region User actions
@@ -207,10 +194,10 @@ namespace SAPbouiCOM
         }
 
         /// <summary>Before and (unless cancelled) after; returns the before event's BubbleEvent.</summary>
-        public bool UserItemEvent(string formUID, string itemUID, BoEventTypes type)
+        public bool UserItemEvent(string formUID, BoEventTypes type)
         {
             Form f = Forms.Item(formUID);
-            return Act(b => RaiseItem(f, itemUID, type, b));
+            return Act(b => RaiseItem(f, type, b));
         }
 
         public bool UserFormDataEvent(string formUID, BoEventTypes type)
@@ -218,17 +205,17 @@ namespace SAPbouiCOM
             Form f = Forms.Item(formUID);
             return Act(b =>
             {
-                BusinessObjectInfo e = new BusinessObjectInfo { FormUID = f.UniqueID, FormTypeEx = f.TypeEx, EventType = type, BeforeAction = b, ActionSuccess = !b };
+                BusinessObjectInfo e = new BusinessObjectInfo { FormUID = f.UniqueID, EventType = type, BeforeAction = b };
                 return Bubble(FormDataEvent, d => { bool ok; ((FormDataEventHandler)d)(ref e, out ok); return ok; });
             });
         }
 
-        public bool UserRightClick(string formUID, string itemUID)
+        public bool UserRightClick(string formUID)
         {
             Form f = Forms.Item(formUID);
             return Act(b =>
             {
-                ContextMenuInfo e = new ContextMenuInfo { FormUID = f.UniqueID, ItemUID = itemUID, EventType = BoEventTypes.et_RIGHT_CLICK, BeforeAction = b, ActionSuccess = !b };
+                ContextMenuInfo e = new ContextMenuInfo { FormUID = f.UniqueID, EventType = BoEventTypes.et_RIGHT_CLICK, BeforeAction = b };
                 return Bubble(RightClickEvent, d => { bool ok; ((RightClickEventHandler)d)(ref e, out ok); return ok; });
             });
         }
@@ -249,9 +236,9 @@ namespace SAPbouiCOM
             return Bubble(MenuEvent, d => { bool ok; ((MenuEventHandler)d)(ref e, out ok); return ok; });
         }
 
-        internal bool RaiseItem(Form f, string itemUID, BoEventTypes type, bool before)
+        internal bool RaiseItem(Form f, BoEventTypes type, bool before)
         {
-            SAPbouiCOM.ItemEvent e = new SAPbouiCOM.ItemEvent { FormUID = f.UniqueID, FormTypeEx = f.TypeEx, ItemUID = itemUID, EventType = type, Before_Action = before, ActionSuccess = !before };
+            SAPbouiCOM.ItemEvent e = new SAPbouiCOM.ItemEvent { FormUID = f.UniqueID, EventType = type, Before_Action = before };
             return Bubble(ItemEvent, d => { bool ok; ((ItemEventHandler)d)(f.UniqueID, ref e, out ok); return ok; });
         }
 

@@ -150,7 +150,7 @@ namespace SAPbouiCOM
         /// <summary>ItemEvent et_FORM_CLOSE before (a handler may cancel) and after; then the form is gone.</summary>
         public void Close()
         {
-            if (app.Act(b => app.RaiseItem(this, "", BoEventTypes.et_FORM_CLOSE, b))) app.Forms.List.Remove(this);
+            if (app.Act(b => app.RaiseItem(this, BoEventTypes.et_FORM_CLOSE, b))) app.Forms.List.Remove(this);
         }
     }
     #endregion

@@ -48,29 +48,22 @@ namespace SAPbouiCOM
     public class ItemEvent
     {
         public string FormUID { get; internal set; }
-        public string FormTypeEx { get; internal set; }
-        public string ItemUID { get; internal set; }
         public BoEventTypes EventType { get; internal set; }
         public bool Before_Action { get; internal set; }
-        public bool ActionSuccess { get; internal set; }
     }
 
     public class BusinessObjectInfo
     {
         public string FormUID { get; internal set; }
-        public string FormTypeEx { get; internal set; }
         public BoEventTypes EventType { get; internal set; }
         public bool BeforeAction { get; internal set; }
-        public bool ActionSuccess { get; internal set; }
     }
 
     public class ContextMenuInfo
     {
         public string FormUID { get; internal set; }
-        public string ItemUID { get; internal set; }
         public BoEventTypes EventType { get; internal set; }
         public bool BeforeAction { get; internal set; }
-        public bool ActionSuccess { get; internal set; }
     }
     #endregion
 
