@@ -34,16 +34,9 @@ namespace SAPbobsCOM
         }
 
         public bool EoF { get { return callaza_i_iPos >= callaza_i_lRows.Count; } }
-        public int RecordCount { get { return callaza_i_lRows.Count; } }
-
         public void MoveNext()
         {
             callaza_i_iPos++;
-        }
-
-        public void MoveFirst()
-        {
-            callaza_i_iPos = 0;
         }
 
         // The current row's fields; past the last row their values are "".

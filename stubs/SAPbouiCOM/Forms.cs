@@ -134,10 +134,6 @@ namespace SAPbouiCOM
         }
 
         /// <summary>Nothing is drawn, so there is nothing to hold back or repaint.</summary>
-        public void Freeze(bool newVal)
-        {
-        }
-
         public void Update()
         {
         }
