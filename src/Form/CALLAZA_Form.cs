@@ -39,7 +39,6 @@ namespace CALLAZA.Base.Form
         // public
         #region  Properties
         public CALLAZA_AddOn CALLAZA_p_AddOn { get { return callaza_i_clsAddOn; } }
-        public object CALLAZA_p_ParentObject { get { return callaza_i_ParentObject; } }
         public string CALLAZA_p_FormUID { get { return callaza_i_sFormUID; } }
         public SAPbouiCOM.Form CALLAZA_p_SboForm { get { return callaza_i_sboForm; } }
         #endregion

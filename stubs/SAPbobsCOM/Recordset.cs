@@ -34,6 +34,7 @@ namespace SAPbobsCOM
         }
 
         public bool EoF { get { return callaza_i_iPos >= callaza_i_lRows.Count; } }
+
         public void MoveNext()
         {
             callaza_i_iPos++;
