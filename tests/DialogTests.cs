@@ -1,5 +1,4 @@
 using System;
-using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -120,8 +119,7 @@ namespace CALLAZA.Base.Tests
         }
 
         /// <summary>
-        /// The user picks the last printer in the list. Without CUPS, Mono lists no printer and OK
-        /// keeps the printer settings' own (default) name, which is then "".
+        /// The user picks the last printer in the list (.ci/run sets up a CUPS printer, so the list is not empty).
         /// </summary>
         [Fact]
         public void PrintBrowserDialogReturnsThePrinterName()
@@ -132,10 +130,11 @@ namespace CALLAZA.Base.Tests
                 Answer(host, "OK", (form, dialog) =>
                 {
                     W.ComboBox printers = form.Controls.OfType<W.GroupBox>().First().Controls.OfType<W.ComboBox>().First();
-                    if (printers.Items.Count > 0) printers.SelectedIndex = printers.Items.Count - 1;
-                    chosen = printers.Items.Count > 0 ? (string)printers.SelectedItem : new PrinterSettings().PrinterName;
+                    printers.SelectedIndex = printers.Items.Count - 1;
+                    chosen = (string)printers.SelectedItem;
                 });
                 string printer = host.AddOn.CALLAZA_m_PrintBrowserDialog(host.Client.Forms.ActiveForm);
+                Assert.NotEmpty(printer);
                 Assert.Equal(chosen, printer);
                 Answer(host, "Cancel", null);
                 Assert.Equal("", host.AddOn.CALLAZA_m_PrintBrowserDialog());
