@@ -403,10 +403,32 @@ namespace SAPbobsCOM
         public BoYesNoEnum ColumnIsUsed { get { return l.Y(); } set { l.PY(value); } }
     }
 
-    public class QueryCategories
+    // Query categories, saved queries and formatted searches: one row of their system table each.
+    public class QueryRow
     {
-        Row r;
+        internal Row r;
 
+        public int Add()
+        {
+            return r.Do(r.Insert);
+        }
+
+        public int Update()
+        {
+            return r.Do(r.Save);
+        }
+    }
+
+    public class QueryRowRemovable : QueryRow
+    {
+        public int Remove()
+        {
+            return r.Do(r.Delete);
+        }
+    }
+
+    public class QueryCategories : QueryRow
+    {
         internal QueryCategories(Company c)
         {
             r = new Row(c, "OQCN", "CategoryId");
@@ -420,22 +442,10 @@ namespace SAPbobsCOM
         {
             return r.Load(Code);
         }
-
-        public int Add()
-        {
-            return r.Do(r.Insert);
-        }
-
-        public int Update()
-        {
-            return r.Do(r.Save);
-        }
     }
 
-    public class UserQueries
+    public class UserQueries : QueryRowRemovable
     {
-        Row r;
-
         internal UserQueries(Company c)
         {
             r = new Row(c, "OUQR", "IntrnalKey", "QCategory");
@@ -450,27 +460,10 @@ namespace SAPbobsCOM
         {
             return r.Load(InternalKey, QueryCategory);
         }
-
-        public int Add()
-        {
-            return r.Do(r.Insert);
-        }
-
-        public int Update()
-        {
-            return r.Do(r.Save);
-        }
-
-        public int Remove()
-        {
-            return r.Do(r.Delete);
-        }
     }
 
-    public class FormattedSearches
+    public class FormattedSearches : QueryRowRemovable
     {
-        Row r;
-
         internal FormattedSearches(Company c)
         {
             r = new Row(c, "CSHS", "IndexID");
@@ -486,21 +479,6 @@ namespace SAPbobsCOM
         public bool GetByKey(int Key)
         {
             return r.Load(Key);
-        }
-
-        public int Add()
-        {
-            return r.Do(r.Insert);
-        }
-
-        public int Update()
-        {
-            return r.Do(r.Save);
-        }
-
-        public int Remove()
-        {
-            return r.Do(r.Delete);
         }
     }
 }
