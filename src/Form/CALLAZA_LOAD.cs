@@ -1,4 +1,3 @@
-using SAPbouiCOM;
 using CALLAZA.Base.AddOn;
 
 namespace CALLAZA.Base.Form
@@ -25,7 +24,7 @@ namespace CALLAZA.Base.Form
             set
             {
                 callaza_i_sMessage = value;
-                ((StaticText)CALLAZA_p_SboForm.Items.Item("txtMsg").Specific).Caption = value;
+                CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_SetItemValue(CALLAZA_p_SboForm, "txtMsg", value);
             }
         }
         #endregion
