@@ -208,17 +208,19 @@ namespace CALLAZA.Base.Tests
             }
         }
 
-        // Job 3: events of the client's own forms ("F_...") go to the SAP-form wrapper.
+        // Job 3: events of the client's own forms ("F_...") pass through to the client, or go to the SAP-form wrapper once there is one.
         [Fact]
         public void ClientFormEventsGoToTheSapFormWrapper()
         {
             using (Host host = new Host())
             {
+                string main = host.Client.Forms.ActiveForm.UniqueID;
+                Assert.StartsWith("F_", main);
+                Assert.True(host.Client.UserItemEvent(main, BoEventTypes.et_CLICK));
+                Assert.True(host.Client.UserFormDataEvent(main, BoEventTypes.et_FORM_DATA_LOAD));
                 TestForm sap = Open(host, "CALLAZA_SAPFORM");
                 Assert.Null(sap.CALLAZA_p_SboForm);
                 Assert.Empty(host.AddOn.CALLAZA_p_FormsCollection);
-                string main = host.Client.Forms.ActiveForm.UniqueID;
-                Assert.StartsWith("F_", main);
                 host.Client.ActivateMenuItem("1281");
                 host.Client.ActivateMenuItem("CALLAZA_1292");
                 host.Client.UserItemEvent(main, BoEventTypes.et_CLICK);

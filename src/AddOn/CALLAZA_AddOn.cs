@@ -2719,8 +2719,8 @@ namespace CALLAZA.Base.AddOn
 
         /// <summary>
         /// Events for tracked forms go to their CALLAZA_Form. A modal wrapper can swallow the
-        /// event. Events for UIDs containing "F_" go to the last SAP-form wrapper, which must
-        /// already exist or the call throws and is caught below. Unknown forms are passed through.
+        /// event. Events for UIDs containing "F_" go to the last SAP-form wrapper, when there is
+        /// one. Unknown forms are passed through.
         /// </summary>
         private void CALLAZA_m_Application_ItemEvent(string sFormUID, ref ItemEvent pVal, out bool BubbleEvent)
         {
@@ -2747,7 +2747,7 @@ namespace CALLAZA.Base.AddOn
                     }
                     callaza_i_clsCurrentFormCALLAZA.CALLAZA_m_HandleFormEvent(ref pVal, out BubbleEvent);
                 }
-                else if (pVal.FormUID.ToUpper().IndexOf("F_") != -1)
+                else if (pVal.FormUID.ToUpper().IndexOf("F_") != -1 && callaza_i_clsCurrentFormSAP != null)
                 {
                     // form SAP generated (F_notifier)
                     callaza_i_clsCurrentFormSAP.CALLAZA_m_HandleFormEvent(ref pVal, out BubbleEvent);
@@ -2778,7 +2778,7 @@ namespace CALLAZA.Base.AddOn
                     callaza_i_clsCurrentFormCALLAZA = (CALLAZA_Form)callaza_i_htFormsCollection[BusinessObjectInfo.FormUID];
                     callaza_i_clsCurrentFormCALLAZA.CALLAZA_m_HandleFormDataEvent(ref BusinessObjectInfo, out BubbleEvent);
                 }
-                else if (BusinessObjectInfo.FormUID.ToUpper().IndexOf("F_") != -1)
+                else if (BusinessObjectInfo.FormUID.ToUpper().IndexOf("F_") != -1 && callaza_i_clsCurrentFormSAP != null)
                 {
                     // F_SAP form
                     callaza_i_clsCurrentFormSAP.CALLAZA_m_HandleFormDataEvent(ref BusinessObjectInfo, out BubbleEvent);
