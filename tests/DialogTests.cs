@@ -142,6 +142,20 @@ namespace CALLAZA.Base.Tests
         }
 
         [Fact]
+        public void UnwritableLogShowsItsErrorOnceAndTheAddOnGoesOn()
+        {
+            using (Host host = new Host())
+            {
+                host.AddOn.CALLAZA_p_LogMsg = true;
+                host.AddOn.CALLAZA_p_LogMsgFile = "";
+                string shown = Host.Printed(() => Assert.Equal(1, host.AddOn.CALLAZA_m_MessageBox("Test", "Deleted", 1, "OK", "", "")));
+                Assert.StartsWith("[MessageBox] Deleted\n[MessageBox] Writing to the log failed.\n", shown.Replace("\r", ""));
+                Assert.Equal(2, shown.Split(new[] { "[MessageBox]" }, StringSplitOptions.None).Length - 1);
+                Assert.Equal("1", host.Value("SELECT COUNT(*) FROM OADM"));
+            }
+        }
+
+        [Fact]
         public void MessagesReachTheUserAndTheLog()
         {
             string clientName = Environment.GetEnvironmentVariable("CLIENTNAME");

@@ -2094,9 +2094,8 @@ namespace CALLAZA.Base.AddOn
                     callaza_l_bTryWriting = false;
                     string callaza_l_sMsgErr =
                                  CALLAZA_Lang.CALLAZA_m_GetErrMsgBaseBusiness(callaza_i_sBaseFormName, "CALLAZA_m_LogMsgWrite_01");
-                    // This message box logs through this same method. If that log write also fails
-                    // with a non-IO error, another message box follows, and so on.
-                    CALLAZA_m_MessageBox(callaza_i_sBaseFormName, callaza_l_sMsgErr + "\r\n" + callaza_a_e.Message, 1, "OK", "", "");
+                    // Shown by the client directly: logging it would fail the same way again.
+                    callaza_i_sboApplication.MessageBox(callaza_l_sMsgErr + "\r\n" + callaza_a_e.Message, 1, "OK", "", "");
                     }
                 }
             }
