@@ -11,16 +11,10 @@ namespace SAPbouiCOM
     #region SboGuiApi
     public class SboGuiApi
     {
-        /// <summary>
-        /// Attaches to the running client, whatever the token. With no client running, a token that holds
-        /// CompanyDB= starts one from it (how the example is started); otherwise there is nothing to attach to.
-        /// </summary>
+        /// <summary>Attaches to the running client, whatever the token; with no client running there is nothing to attach to.</summary>
         public void Connect(string ConnectionString)
         {
-            if (Application.Running != null) return;
-            if (ConnectionString == null || ConnectionString.IndexOf("CompanyDB=", StringComparison.OrdinalIgnoreCase) < 0)
-                throw new COMException("Connection - No running client to connect to");
-            Application.Start(ConnectionString);
+            if (Application.Running == null) throw new COMException("Connection - No running client to connect to");
         }
 
         public Application GetApplication(int ConnectionID = -1)
@@ -147,7 +141,7 @@ namespace SAPbouiCOM
                     Menus to = into ?? (MenuList.TryGetValue(m.GetAttribute("FatherUID"), out father) ? father.SubMenus : Menus);
                     int pos;
                     if (!int.TryParse(m.GetAttribute("Position"), out pos)) pos = -1;
-                    MenuItem mi = to.Add(uid, m.GetAttribute("String"), m.GetAttribute("Checked") == "1", pos);
+                    MenuItem mi = to.Add(uid, pos);
                     foreach (XmlElement a in m.SelectNodes("Menus/action")) LoadMenus(a, mi.SubMenus);
                 }
             }
@@ -174,9 +168,9 @@ namespace SAPbouiCOM
             f.Top = Desktop.Height / 4;
             f.Width = 420;
             f.Height = 300;
-            f.Items.Add(new Item("69", BoFormItemTypes.it_EDIT, new EditText { Value = Setting("InstallationNumber", "") }));
-            f.Items.Add(new Item("77", BoFormItemTypes.it_EDIT, new EditText { Value = Setting("SystemNumber", "") }));
-            f.Items.Add(new Item("79", BoFormItemTypes.it_EDIT, new EditText { Value = Setting("HardwareKey", "") }));
+            f.Items.Add(new Item("69", new EditText { Value = Setting("InstallationNumber", "") }));
+            f.Items.Add(new Item("77", new EditText { Value = Setting("SystemNumber", "") }));
+            f.Items.Add(new Item("79", new EditText { Value = Setting("HardwareKey", "") }));
             Forms.Add(f);
         }
 

@@ -103,7 +103,7 @@ namespace SAPbouiCOM
                 object spec = null;
                 if (t == BoFormItemTypes.it_EDIT) spec = new EditText { Value = s == null ? "" : s.GetAttribute("value") };
                 if (t == BoFormItemTypes.it_STATIC) spec = new StaticText { Caption = s == null ? "" : s.GetAttribute("caption") };
-                Items.Add(new Item(i.GetAttribute("uid"), t, spec));
+                Items.Add(new Item(i.GetAttribute("uid"), spec));
             }
         }
 
@@ -116,7 +116,6 @@ namespace SAPbouiCOM
 
         public string UniqueID { get; private set; }
         public string TypeEx { get; private set; }
-        public int Type { get { int t; int.TryParse(TypeEx, out t); return t; } }
         public int TypeCount { get; internal set; }
         public string Title { get; set; }
         public int Left { get; set; }
@@ -156,8 +155,6 @@ namespace SAPbouiCOM
     {
         private readonly List<Item> list = new List<Item>();
 
-        public int Count { get { return list.Count; } }
-
         /// <summary>By UniqueID (string) or by position (number).</summary>
         public Item Item(object Index)
         {
@@ -179,15 +176,13 @@ namespace SAPbouiCOM
 
     public class Item
     {
-        internal Item(string uid, BoFormItemTypes type, object specific)
+        internal Item(string uid, object specific)
         {
             UniqueID = uid;
-            Type = type;
             Specific = specific;
         }
 
         public string UniqueID { get; private set; }
-        public BoFormItemTypes Type { get; private set; }
 
         /// <summary>EditText for an edit item, StaticText for a static item; the other kinds are not modelled (null).</summary>
         public object Specific { get; private set; }

@@ -25,8 +25,6 @@ namespace SAPbouiCOM
 
         internal List<MenuItem> List { get { return owner == null ? app.RootMenus : owner.Children; } }
 
-        public int Count { get { return List.Count; } }
-
         public bool Exists(string UniqueID)
         {
             return Find(UniqueID) != null;
@@ -61,10 +59,10 @@ namespace SAPbouiCOM
         }
 
         /// <summary>Adds a menu at position (or last); a UID that exists already fails as in the client.</summary>
-        internal MenuItem Add(string uid, string text, bool check, int position)
+        internal MenuItem Add(string uid, int position)
         {
             if (app.MenuList.ContainsKey(uid)) throw new COMException("Menu - Already exists: " + uid);
-            MenuItem m = new MenuItem(app, uid, text, check, owner);
+            MenuItem m = new MenuItem(app, uid, owner);
             app.MenuList.Add(uid, m);
             List.Insert(position >= 0 && position < List.Count ? position : List.Count, m);
             return m;
@@ -83,18 +81,14 @@ namespace SAPbouiCOM
         internal readonly List<MenuItem> Children = new List<MenuItem>();
         internal readonly MenuItem Father;
 
-        internal MenuItem(Application a, string uid, string text, bool check, MenuItem father)
+        internal MenuItem(Application a, string uid, MenuItem father)
         {
             UID = uid;
-            String = text;
-            Checked = check;
             Father = father;
             SubMenus = new Menus(a, this);
         }
 
         public string UID { get; private set; }
-        public string String { get; set; }
-        public bool Checked { get; set; }
         public Menus SubMenus { get; private set; }
     }
     #endregion
