@@ -5,6 +5,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using CALLAZA.Base.CodeListSql;
+using CALLAZA.Base.Record;
 using SAPbobsCOM;
 using Xunit;
 
@@ -23,7 +24,7 @@ namespace CALLAZA.Base.Tests
                 CALLAZA_CodeListSQL cl = Start(host, events);
                 host.Sql("INSERT INTO [@CALLAZA_CUNIT] (Code, U_CALLAZA_UNIT, U_CALLAZA_CALLAZA) VALUES ('K0', 'KG', 'DFD')");
                 host.Sql("INSERT INTO [@CALLAZA_CUNIT] (Code, U_CALLAZA_UNIT, U_CALLAZA_CALLAZA) VALUES ('U0', 'PC', 'USR')");
-                host.Sql("INSERT INTO [@CALLAZA_VER] (Code, Name, U_CALLAZA_VER, U_CALLAZA_LNGM) VALUES ('V1', 'V1', 'TST', 'EN')");
+                host.Sql("INSERT INTO [@CALLAZA_VER] (Code, Name, U_CALLAZA_VER, U_CALLAZA_LNGM, U_CALLAZA_VRCL) VALUES ('V1', 'V1', 'TST', 'EN', '2.0')");
                 cl.CALLAZA_p_SelectVERLanguage = Ver;
 
                 cl.CALLAZA_m_InsertCodeListToSQL(host.AddOn.CALLAZA_p_CodeListDirectoryPath + "CALLAZA_CL.xml");
@@ -33,8 +34,18 @@ namespace CALLAZA.Base.Tests
                 Assert.Equal("A|Basic B|Extra", Rows(host, "CALLAZA_CTYPE"));
                 Assert.Equal(new[] { "CALLAZA_CUNIT 1/7 1/3", "CALLAZA_CUNIT 2/7 2/3", "CALLAZA_CUNIT_2 3/7 1/2", "CALLAZA_CTYPE 4/7 1/2", "CALLAZA_CTYPE 5/7 2/2" }, events);
                 Assert.True(cl.CALLAZA_p_InsertCodeListOK);
-                Assert.Equal("V1", cl.CALLAZA_p_UpdateVERRecord.CALLAZA_p_Code);
                 Assert.Equal("EN", cl.CALLAZA_p_ImportedCodeListLng);
+
+                // The caller saves the version record it is handed; the version check then sees the new version.
+                Assert.False(host.AddOn.CALLAZA_m_TestCodeList("2.1", "CALLAZA_VER", true, false));
+                Assert.Equal(0, cl.CALLAZA_p_UpdateVERRecord.CALLAZA_m_Save());
+                Assert.True(host.AddOn.CALLAZA_m_TestCodeList("2.1", "CALLAZA_VER", true, false));
+                // A record whose Code has no row yet is added.
+                CALLAZA_Record record = new CALLAZA_Record(host.AddOn.CALLAZA_p_SboCompany, "CALLAZA_VER");
+                record.CALLAZA_p_Code = "V2";
+                record.CALLAZA_m_SetUserFieldAndValue("U_CALLAZA_VER", "OTHER");
+                Assert.Equal(0, record.CALLAZA_m_Save());
+                Assert.Equal("V1|V1|TST|EN|2.1 V2||OTHER||", Rows(host, "CALLAZA_VER"));
             }
         }
 
@@ -110,7 +121,7 @@ namespace CALLAZA.Base.Tests
             Company company = host.AddOn.CALLAZA_p_SboCompany;
             Structure.Table(company, "CALLAZA_CUNIT", "A:CALLAZA_UNIT", "N:CALLAZA_QTY", "F:CALLAZA_RATE", "D:CALLAZA_DATE", "A:CALLAZA_CALLAZA");
             Structure.Table(company, "CALLAZA_CTYPE");
-            Structure.Table(company, "CALLAZA_VER", "CALLAZA_VER", "CALLAZA_LNGM");
+            Structure.Table(company, "CALLAZA_VER", "CALLAZA_VER", "CALLAZA_LNGM", "CALLAZA_VRCL");
             CALLAZA_CodeListSQL cl = new CALLAZA_CodeListSQL(host.AddOn, company, host.AddOn.CALLAZA_p_SchemaDirectoryPath + "CALLAZA_CL.xsd");
             cl.callaza_Inserting += (s, e) => events.Add(e.CALLAZA_p_InsertingCurrentTable + " " + e.CALLAZA_p_InsertingProgressCurrentValue + "/" + e.CALLAZA_p_InsertingProgressMaxValue
                                                          + " " + e.CALLAZA_p_InsertingTableCurrentRow + "/" + e.CALLAZA_p_InsertingTableRowsCount);

@@ -1,6 +1,6 @@
 // Stand-in for the SAP Business One DI API (SAPbobsCOM) over a SQLite company database,
 // written from the callers in src/: the company connection, its system tables, transactions,
-// last error, user tables and admin info.
+// last error, user tables and their rows, and admin info.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -268,13 +268,21 @@ CREATE VIEW IF NOT EXISTS sysindexes AS SELECT (SELECT t.rowid FROM sqlite_maste
             {
                 throw new COMException("Invalid table name: " + t, -1);
             }
-            return new UserTable { UserFields = C.UF("@" + t, new Dictionary<string, object>()) };
+            return new UserTable { r = new Row(C, "@" + t, "Code") };
         }
     }
 
-    public class UserTable
+    // A row of a user table [@name], by its Code.
+    public class UserTable : QueryRow
     {
-        public UserFields UserFields { get; internal set; }
+        public string Code { get { return r.S(); } set { r.P(value); } }
+        public string Name { get { return r.S(); } set { r.P(value); } }
+        public UserFields UserFields { get { return r.C.UF(r.T, r.V); } }
+
+        public bool GetByKey(string Code)
+        {
+            return r.Load(Code);
+        }
     }
 
     public class UserFields

@@ -403,7 +403,8 @@ namespace SAPbobsCOM
         public BoYesNoEnum ColumnIsUsed { get { return l.Y(); } set { l.PY(value); } }
     }
 
-    // Query categories, saved queries and formatted searches: one row of their system table each.
+    // One row of a table each: query categories, saved queries and formatted searches (their system
+    // tables), and a user table's row (UserTable, beside UserTables).
     public class QueryRow
     {
         internal Row r;
