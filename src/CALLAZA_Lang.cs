@@ -1394,11 +1394,10 @@ namespace CALLAZA.Base
             //------------------------------------------------------------------------------
             // Ak sa nepodarilo nacitat hlasky zo XML
             //------------------------------------------------------------------------------
-            if (!callaza_i_bIsLoaded)
+            if (callaza_i_dsBaseDataset == null)
             {
-                // The gate is the add-on file's flag, not the base set. The built-in text is
-                // reachable only after the add-on's own file loaded successfully, and otherwise
-                // the id is returned.
+                // The gate is the built-in set, not the add-on's file: without the built-in
+                // set the id is returned.
                 return callaza_a_sMsg;
             }
             //------------------------------------------------------------------------------
@@ -1423,8 +1422,6 @@ namespace CALLAZA.Base
             //   nenajde nejaky zaznam
             string callaza_v_sErrRet = "";
 
-            // If the base set is null because the resource was not found, the next line throws.
-            // That lands in the catch and shows the format warning.
             try
             {
                 // rst1 = tabulka business

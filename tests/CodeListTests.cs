@@ -29,8 +29,8 @@ namespace CALLAZA.Base.Tests
 
                 cl.CALLAZA_m_InsertCodeListToSQL(host.AddOn.CALLAZA_p_CodeListDirectoryPath + "CALLAZA_CL.xml");
 
-                // KG is stored with the flag, in both parts (CALLAZA_CUNIT_2 goes to the same table); PC only with another flag.
-                Assert.Equal("2|Meter's|M|12|2.5|01/05/2020 00:00:00|DFD 3||PC||||DFD 5||L||||DFD K0||KG||||DFD U0||PC||||USR", Rows(host, "CALLAZA_CUNIT"));
+                // KG is stored with the flag, in both parts (CALLAZA_CUNIT_2 goes to the same table, with a long and a double); PC only with another flag.
+                Assert.Equal("2|Meter's|M|12|2.5|01/05/2020 00:00:00|DFD 3||PC||||DFD 5||L|7|0.5||DFD K0||KG||||DFD U0||PC||||USR", Rows(host, "CALLAZA_CUNIT"));
                 Assert.Equal("A|Basic B|Extra", Rows(host, "CALLAZA_CTYPE"));
                 Assert.Equal(new[] { "CALLAZA_CUNIT 1/7 1/3", "CALLAZA_CUNIT 2/7 2/3", "CALLAZA_CUNIT_2 3/7 1/2", "CALLAZA_CTYPE 4/7 1/2", "CALLAZA_CTYPE 5/7 2/2" }, events);
                 Assert.True(cl.CALLAZA_p_InsertCodeListOK);

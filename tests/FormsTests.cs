@@ -82,7 +82,7 @@ namespace CALLAZA.Base.Tests
             }
         }
 
-        // Job 1: the loading form is centred and shows the message; an unknown form gives the message and null.
+        // Job 1: the loading form is centred and shows the message; an unknown or unattachable form gives the message and null.
         [Fact]
         public void LoadingFormIsCentredAndAnUnknownFormGivesAMessage()
         {
@@ -96,6 +96,11 @@ namespace CALLAZA.Base.Tests
                 Assert.Null(host.AddOn.CALLAZA_m_CreateForm("TST_NONE", null));
                 Assert.Equal("Form {TST_NONE} Unknown form {TST_NONE}", host.User.Text);
                 Assert.Equal(counter, host.AddOn.CALLAZA_p_FormCounter);
+                // a client form that already holds the next UID: the built wrapper can't attach, the message and null
+                string xml = File.ReadAllText(host.AddOn.CALLAZA_p_FormsDirectoryPath + "TST_FORM.srf").Replace("uid=\"TST_FORM\"", "uid=\"TST_FORM_" + (counter + 1) + "\"");
+                host.Client.LoadBatchActions(ref xml);
+                Assert.Null(host.AddOn.CALLAZA_m_CreateForm("TST_FORM", null));
+                Assert.Contains("Form {TST_FORM} Form - Already exists: TST_FORM_" + (counter + 1), host.User.Text);
             }
         }
 

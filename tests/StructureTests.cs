@@ -151,7 +151,7 @@ namespace CALLAZA.Base.Tests
                 string log = "";
                 int n = 0;
                 Assert.True(Gener(host, msgs, ref log).CALLAZA_m_DBGenerObjects(ds, 1, ref n));
-                Assert.Equal(new[] { "1 {CALLAZA_TSDOC}" + D + "exists" }, msgs);
+                Assert.Equal(new[] { "1 {CALLAZA_TSDOC}" + D + "created" }, msgs);
                 const string Udo = "SELECT Name, ObjectType, TableName, CanCancel, CanClose, CanCreateDefaultForm, CanLog, ManageSeries, EnableEnhancedForm, UseUniqueFormType, MenuItem, MenuUID, FatherMenuID, Position, NewFormSrf FROM OUDO";
                 Assert.Equal("Test document|1|CALLAZA_TSITEM|Y|Y|N|N|Y|Y|Y|Y|TSDOC|43520|5|<form uid='TSDOC'/>", Rows(host, Udo));
                 Func<string> lines = () => string.Join(" / ", new[] { "SELECT LineId, TableName FROM UDO1", "SELECT LineId, ColumnAlias, ColumnDescription FROM UDO2",

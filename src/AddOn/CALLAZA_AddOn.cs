@@ -875,8 +875,9 @@ namespace CALLAZA.Base.AddOn
             catch (Exception callaza_a_e)
             {
                 // Errors are shown to the user and not rethrown. The caller sees only the return
-                // value, which can be null.
+                // value, which is null after a failure, also when the wrapper was already built.
                 callaza_i_lFormCounter--;
+                callaza_i_clsForm = null;
                 MessageBox.Show("Form {" + callaza_a_sFormName + "} " + callaza_a_e.Message);
             }
             return callaza_i_clsForm;
@@ -918,6 +919,7 @@ namespace CALLAZA.Base.AddOn
             catch (Exception callaza_a_e)
             {
                 callaza_i_lFormCounter--;
+                callaza_i_clsForm = null;
                 MessageBox.Show("Form {" + callaza_a_sFormName + "} " + callaza_a_e.Message);
             }
             return callaza_i_clsForm;
@@ -2392,10 +2394,11 @@ namespace CALLAZA.Base.AddOn
                         if (callaza_l_bCreateOK)
                         {
                             // Only names containing one of the namespaces are looked up as user
-                            // tables. Each lookup replaces the reference held in the variable, and
-                            // only the last one is released in finally.
+                            // tables. The previous table's object is released before each lookup,
+                            // and the last one in finally.
                             if (callaza_l_sTable.IndexOf(callaza_i_sPrefixNamespace) != -1 || (callaza_i_sPrefixNamespace2 != "" && callaza_l_sTable.IndexOf(callaza_i_sPrefixNamespace2) != -1))
                             {
+                                if (callaza_l_clsUserTables != null && Marshal.IsComObject(callaza_l_clsUserTables)) Marshal.ReleaseComObject(callaza_l_clsUserTables);
                                 callaza_l_clsUserTables = callaza_i_sboCompany.UserTables.Item(callaza_l_sTable);
                             }
                             DataRelationCollection callaza_l_drelChildRelations = callaza_l_drcTabl.Table.ChildRelations;

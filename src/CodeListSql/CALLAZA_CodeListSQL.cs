@@ -169,8 +169,7 @@ namespace CALLAZA.Base.CodeListSql
         }
 
         /// <summary>
-        /// True only after an insert pass got past the language check. It is never reset, so a
-        /// later failed call on the same instance still reads true.
+        /// True only after the last insert pass got past the language check.
         /// </summary>
         public bool CALLAZA_p_InsertCodeListOK
         {
@@ -268,10 +267,12 @@ namespace CALLAZA.Base.CodeListSql
            long callaza_loc_lInsertingTableRowsCount = 0;
            long callaza_loc_lInsertingTableCurrentRow= 0;
 
-           Recordset callaza_loc_oRecordset;
+           Recordset callaza_loc_oRecordset = null;
 
 
            DataSet callaza_loc_dsCodeList = new DataSet();
+
+           callaza_i_bInsertCodeListOK = false;
 
            try
            {
@@ -397,13 +398,18 @@ namespace CALLAZA.Base.CodeListSql
 
                            // Comprobar si la plantilla tiene el campo para el flag para discriminar la codificación del addon
 
+                           // The previous table's DataSupply is disposed before the next one
+                           // is read. The last one is disposed in the finally block.
+                           if (callaza_loc_clsDataSupply != null)
+                           {
+                               callaza_loc_clsDataSupply.Dispose();
+                               callaza_loc_clsDataSupply = null;
+                           }
+
                            if (callaza_loc_dtTable.Columns.Contains("U_" + callaza_i_sPrefixNamespace + "CALLAZA"))
                            {
                                callaza_loc_bHaveFlag = true;
 
-                               // The DataSupply from the previous table is overwritten without
-                               // being disposed. Only the last one is disposed in the finally
-                               // block.
                                callaza_loc_sSelectCommand = CALLAZA_m_GetSqlSelectCommand(callaza_loc_dtTable
                                                                                      , "U_" + callaza_i_sPrefixNamespace + "CALLAZA"
                                                                                      , "DFD");
@@ -477,6 +483,8 @@ namespace CALLAZA.Base.CodeListSql
 			   {
 				   callaza_loc_clsDataSupply.Dispose();
 			   }
+
+               if (callaza_loc_oRecordset != null && System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_oRecordset)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_oRecordset);
 
                GC.Collect();
            }
@@ -587,6 +595,7 @@ namespace CALLAZA.Base.CodeListSql
 
             DataSet callaza_loc_dsCodeList = new DataSet();
 
+            Recordset callaza_loc_oRecordset = null;
 
             try
             {
@@ -595,8 +604,6 @@ namespace CALLAZA.Base.CodeListSql
                 callaza_loc_lDeletingProgressMaxValue = CALLAZA_m_GetProgressMaxValue(callaza_loc_dsCodeList
                                                                                     , callaza_a_alTablesToDelete
                                                                                     , callaza_EnumSqlOperation.Delete);
-
-                Recordset callaza_loc_oRecordset;
 
                 callaza_loc_oRecordset = (Recordset)callaza_i_sboCompany.GetBusinessObject(BoObjectTypes.BoRecordset);
 
@@ -639,6 +646,8 @@ namespace CALLAZA.Base.CodeListSql
             {
                 callaza_loc_dsCodeList.Dispose(); callaza_loc_dsCodeList = null;
 
+                if (callaza_loc_oRecordset != null && System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_oRecordset)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_oRecordset);
+
                 GC.Collect();
             }
         }
@@ -662,6 +671,7 @@ namespace CALLAZA.Base.CodeListSql
 
             DataSet callaza_loc_dsCodeList = new DataSet();
 
+            Recordset callaza_loc_oRecordset = null;
 
             try
             {
@@ -670,8 +680,6 @@ namespace CALLAZA.Base.CodeListSql
                 callaza_loc_lDeletingProgressMaxValue = CALLAZA_m_GetProgressMaxValue(callaza_loc_dsCodeList
                                                                                     , callaza_a_alTablesToDelete
                                                                                     , callaza_EnumSqlOperation.Delete);
-
-                Recordset callaza_loc_oRecordset;
 
                 callaza_loc_oRecordset = (Recordset)callaza_i_sboCompany.GetBusinessObject(BoObjectTypes.BoRecordset);
 
@@ -715,6 +723,8 @@ namespace CALLAZA.Base.CodeListSql
             finally
             {
                 callaza_loc_dsCodeList.Dispose(); callaza_loc_dsCodeList = null;
+
+                if (callaza_loc_oRecordset != null && System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_oRecordset)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_oRecordset);
 
                 GC.Collect();
             }
@@ -872,9 +882,9 @@ namespace CALLAZA.Base.CodeListSql
 
 
         /// <summary>
-        /// Renders one cell as a SQL literal followed by "," or, for the last column, ")". Only
-        /// String, Int32, Decimal and DateTime are handled. Any other type yields just the
-        /// separator with no value, which leaves the VALUES list malformed.
+        /// Renders one cell as a SQL literal followed by "," or, for the last column, ")". Text
+        /// becomes an N'' literal, a number is written as it is, a boolean as 1 or 0 and a date
+        /// through CALLAZA_m_ConvertToSqlDate.
         /// </summary>
         private string CALLAZA_m_GetValueFromColumn(DataRow callaza_a_drCodeList, DataColumn callaza_a_dcCodeList)
         {
@@ -885,6 +895,11 @@ namespace CALLAZA.Base.CodeListSql
                 // Forces US culture before ToString, so Decimal values use "." as the separator
                 // that SQL expects.
                 callaza_i_clsAddOn.CALLAZA_m_SetCultureInfoUS();
+
+                // Every numeric type of the schema (int, long, short, double, decimal, ...) and a
+                // boolean are written without quotes.
+                TypeCode callaza_loc_tcType = Type.GetTypeCode(callaza_a_dcCodeList.DataType);
+                bool callaza_loc_bNumber = callaza_loc_tcType == TypeCode.Boolean || (callaza_loc_tcType >= TypeCode.SByte && callaza_loc_tcType <= TypeCode.Decimal);
 
                 if (callaza_a_drCodeList[callaza_a_dcCodeList.ColumnName] != System.DBNull.Value)
                 {
@@ -898,10 +913,10 @@ namespace CALLAZA.Base.CodeListSql
                            q = q.Replace("\'", "\'\'");
                        }
                    }
-                   else if ((callaza_a_dcCodeList.DataType == System.Type.GetType("System.Int32"))
-                               || (callaza_a_dcCodeList.DataType == System.Type.GetType("System.Decimal")))
+                   else if (callaza_loc_bNumber)
                    {
-                       q = callaza_a_drCodeList[callaza_a_dcCodeList.ColumnName].ToString();
+                       q = callaza_loc_tcType == TypeCode.Boolean ? Convert.ToInt32(callaza_a_drCodeList[callaza_a_dcCodeList.ColumnName]).ToString()
+                                                                  : callaza_a_drCodeList[callaza_a_dcCodeList.ColumnName].ToString();
                    }
                    else if (callaza_a_dcCodeList.DataType == System.Type.GetType("System.DateTime"))
                    {
@@ -917,8 +932,7 @@ namespace CALLAZA.Base.CodeListSql
                        {
                            q = " N\'" + q + "',";
                        }
-                       else if ((callaza_a_dcCodeList.DataType == System.Type.GetType("System.Int32"))
-                               || (callaza_a_dcCodeList.DataType == System.Type.GetType("System.Decimal")))
+                       else if (callaza_loc_bNumber)
                        {
                            q = " " + q + ",";
                        }
@@ -933,8 +947,7 @@ namespace CALLAZA.Base.CodeListSql
                        {
                            q = " N\'" + q + "\')";
                        }
-                       else if ((callaza_a_dcCodeList.DataType == System.Type.GetType("System.Int32"))
-                               || (callaza_a_dcCodeList.DataType == System.Type.GetType("System.Decimal")))
+                       else if (callaza_loc_bNumber)
                        {
                            q = " " + q + ")";
                        }

@@ -1057,6 +1057,9 @@ namespace CALLAZA.Base.DBGenerSql
                     // Query
                     string callaza_l_sExpression = "uid='" + callaza_l_iProcedureCounter + "'";
                     DataRow[] callaza_l_drRow = callaza_a_dsClassDataset.Tables["procedure"].Select(callaza_l_sExpression);
+                    // A uid that no row holds is skipped before its row is read.
+                    if (callaza_l_drRow.Length == 0)
+                        continue;
 
                     callaza_l_sProcedure = callaza_l_drRow[0]["name"].ToString();
                     callaza_l_sProcedureContent = callaza_l_drRow[0]["content"].ToString();
@@ -1161,6 +1164,9 @@ namespace CALLAZA.Base.DBGenerSql
                     // Query
                     string callaza_l_sExpression = "uid='" + callaza_l_iFunctionCounter + "'";
                     DataRow[] callaza_l_drRow = callaza_a_dsClassDataset.Tables["function"].Select(callaza_l_sExpression);
+                    // A uid that no row holds is skipped before its row is read.
+                    if (callaza_l_drRow.Length == 0)
+                        continue;
 
                     callaza_l_sFunction = callaza_l_drRow[0]["name"].ToString();
                     callaza_l_sFunctionContent = callaza_l_drRow[0]["content"].ToString();
@@ -1255,6 +1261,9 @@ namespace CALLAZA.Base.DBGenerSql
                     // Query
                     string callaza_l_sExpression = "uid='" + callaza_l_iIndexCounter + "'";
                     DataRow[] callaza_l_drRow = callaza_a_dsClassDataset.Tables["index"].Select(callaza_l_sExpression);
+                    // A uid that no row holds is skipped before its row is read.
+                    if (callaza_l_drRow.Length == 0)
+                        continue;
 
                     callaza_l_sTable = callaza_l_drRow[0]["tablename"].ToString();
                     callaza_l_sIndex = callaza_l_drRow[0]["name"].ToString();
@@ -1729,8 +1738,8 @@ namespace CALLAZA.Base.DBGenerSql
                             callaza_l_iCode = callaza_l_sboUserObjectsMD.Add();
                             if (callaza_l_iCode == 0)
                             {
-                                // After a successful form update, the object is reported with the
-                                // existing text rather than the generated one.
+                                // After a successful form update, the new object is reported as
+                                // generated, as one without an enhanced form is.
                                 if (callaza_l_bEnhancedForm)
                                 {
                                     string callaza_l_CALLAZAUpdateFormSrf = CALLAZA_m_UpdateFormSrf(callaza_l_sCode, callaza_l_sFormSRF);
@@ -1744,7 +1753,7 @@ namespace CALLAZA.Base.DBGenerSql
                                         callaza_l_sProcessMessage = CALLAZA_m_AlignMessage(" (" + callaza_l_CALLAZAUpdateFormSrf + ")", callaza_i_sDistance);
                                     }
                                     else
-                                        callaza_l_sProcessMessage = CALLAZA_m_AlignMessage("{" + callaza_l_sCode + "}" + callaza_i_sDistance + callaza_i_sExist, callaza_i_sDistance);
+                                        callaza_l_sProcessMessage = CALLAZA_m_AlignMessage("{" + callaza_l_sCode + "}" + callaza_i_sDistance + callaza_i_sGenOK, callaza_i_sDistance);
                                 }
                                 else
                                     callaza_l_sProcessMessage = CALLAZA_m_AlignMessage("{" + callaza_l_sCode + "}" + callaza_i_sDistance + callaza_i_sGenOK, callaza_i_sDistance);

@@ -224,13 +224,19 @@ namespace CALLAZA.Base.UdfProcessor
                                     // expose columns named Kod and Popis, used as value and
                                     // description.
                                     CALLAZA_DataSupply callaza_loc_dsSupdataSupply = callaza_i_clsBusiness.CALLAZA_m_GetDataSupply(callaza_loc_drrValidValuesDB["select"].ToString());
-                                    foreach (CALLAZA_Row callaza_loc_rwDataSupply in callaza_loc_dsSupdataSupply.CALLAZA_p_Rows)
+                                    try
                                     {
-                                        CALLAZA_m_SetValidValuesMD(callaza_loc_sboValidValuesMD, callaza_loc_rwDataSupply.CALLAZA_p_Columns["Kod"].CALLAZA_p_Value, callaza_loc_rwDataSupply.CALLAZA_p_Columns["Popis"].CALLAZA_p_Value);
+                                        foreach (CALLAZA_Row callaza_loc_rwDataSupply in callaza_loc_dsSupdataSupply.CALLAZA_p_Rows)
+                                        {
+                                            CALLAZA_m_SetValidValuesMD(callaza_loc_sboValidValuesMD, callaza_loc_rwDataSupply.CALLAZA_p_Columns["Kod"].CALLAZA_p_Value, callaza_loc_rwDataSupply.CALLAZA_p_Columns["Popis"].CALLAZA_p_Value);
+                                        }
                                     }
-                                    if (callaza_loc_dsSupdataSupply != null)
+                                    finally
                                     {
-                                        callaza_loc_dsSupdataSupply.Dispose();
+                                        if (callaza_loc_dsSupdataSupply != null)
+                                        {
+                                            callaza_loc_dsSupdataSupply.Dispose();
+                                        }
                                     }
                                 }
                             }
@@ -240,6 +246,9 @@ namespace CALLAZA.Base.UdfProcessor
                         // The update is always called, even when no values were added, which saves
                         // the field with the list left empty by the first pass.
                         CALLAZA_m_UpdateUserFieldsMD(callaza_loc_sboUserFieldsMD);
+                        // The field's objects are released before the next field fetches its own.
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboValidValuesMD)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboValidValuesMD);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(callaza_loc_sboUserFieldsMD)) System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_loc_sboUserFieldsMD);
                     }
                     // The references are cleared each round, so the finally block only releases
                     // the objects of a field that failed mid-way.
