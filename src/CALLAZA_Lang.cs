@@ -55,14 +55,14 @@ namespace CALLAZA.Base
 
         /// <summary>
         /// This is the message set from the add-on's own file for the most recent Initialize. The
-        /// overloads without an add-on code read from it.
+        /// form, menu and business overloads without an add-on code read from it.
         /// </summary>
         private static DataSet callaza_i_dsDataSet = null;
 
         /// <summary>
         /// This is true only after both the schema and the XML of the add-on file were read without
-        /// an exception. The lookups without an add-on code return the message id unchanged while
-        /// it is false.
+        /// an exception. The form, menu and business lookups without an add-on code return the
+        /// message id unchanged while it is false.
         /// </summary>
         private static bool callaza_i_bIsLoaded = false;
 
@@ -1508,7 +1508,7 @@ namespace CALLAZA.Base
             }
             catch
             {
-                // One generic warning is shown for every exception, including a null base set.
+                // One generic warning is shown for every exception, such as a missing table or relation.
                 switch (callaza_i_sLng)
                 {
                     case "SK":
