@@ -105,7 +105,7 @@ namespace CALLAZA.Base.DBGenerSql
         public bool CALLAZA_m_DBGenerCompany(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount)
         {
             // Nasteveni business logiky
-            bool callaza_l_bChyby;
+            bool callaza_l_bOK;
             try
             {
                 // Uvolneni pameti
@@ -113,22 +113,22 @@ namespace CALLAZA.Base.DBGenerSql
                 // Forces finalizers of released COM wrappers to run before new DI objects are
                 // created.
                 GC.WaitForPendingFinalizers();
-                callaza_l_bChyby = true;
+                callaza_l_bOK = true;
 
                 // Vytvoreni uzivatelskych tabulek
                 if (CALLAZA_m_CreateUserTables(callaza_a_dsClassDataset, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount))
                 {
                     // Vytvoreni uzivatelskych poli
                     if (!CALLAZA_m_CreateUserFields(callaza_a_dsClassDataset, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount))
-                        callaza_l_bChyby = false;
+                        callaza_l_bOK = false;
                 }
                 else
-                    callaza_l_bChyby = false;
+                    callaza_l_bOK = false;
 
                 // Storno, zruseni create!
                 if (callaza_i_bStorno)
                 {
-                    callaza_l_bChyby = false;
+                    callaza_l_bOK = false;
                     CALLAZA_m_WriteLog(callaza_i_sStorno);
                     // Zobrazeni chyby
                     callaza_i_clsAddOn.CALLAZA_m_MessageBox(callaza_i_sBaseFormName, callaza_i_sStorno, 1, "", "", "");
@@ -136,7 +136,7 @@ namespace CALLAZA.Base.DBGenerSql
             }
             catch (System.Exception ex)
             {
-                callaza_l_bChyby = false;
+                callaza_l_bOK = false;
                 CALLAZA_m_WriteLog(ex.Message);
                 // Zobrazeni chyby
                 callaza_i_clsAddOn.CALLAZA_m_MessageBox(callaza_i_sBaseFormName, ex.Message, 1, "", "", "");
@@ -146,7 +146,7 @@ namespace CALLAZA.Base.DBGenerSql
                 // Nastaveni business logiky
                 CALLAZA_m_CloseLog();
             }
-            return callaza_l_bChyby;
+            return callaza_l_bOK;
         }
         #endregion
 
@@ -157,7 +157,7 @@ namespace CALLAZA.Base.DBGenerSql
         public bool CALLAZA_m_DBGenerStoredProcedures(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, out string callaza_a_sErrorMessage)
         {
             // Nasteveni business logiky
-            bool callaza_l_bChyby;
+            bool callaza_l_bOK;
             callaza_a_sErrorMessage = "";
             // Each step's text goes out only when it failed, so a later step that succeeds does not clear it.
             string callaza_l_sErrorMessage;
@@ -166,13 +166,13 @@ namespace CALLAZA.Base.DBGenerSql
                 // Uvolneni pameti
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
-                callaza_l_bChyby = true;
+                callaza_l_bOK = true;
 
                 // Vytvoreni systemovych procedur
                 if (callaza_a_dsClassDataset.Tables.Contains("procedure"))
                 {
                     if (!CALLAZA_m_CreateStoredProcedures(callaza_a_dsClassDataset, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, out callaza_a_sErrorMessage))
-                        callaza_l_bChyby = false;
+                        callaza_l_bOK = false;
                 }
 
                 // Vytvoreni systemovych funkci
@@ -180,7 +180,7 @@ namespace CALLAZA.Base.DBGenerSql
                 {
                     if (!CALLAZA_m_CreateFunctions(callaza_a_dsClassDataset, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, out callaza_l_sErrorMessage))
                     {
-                        callaza_l_bChyby = false;
+                        callaza_l_bOK = false;
                         callaza_a_sErrorMessage = callaza_l_sErrorMessage;
                     }
                 }
@@ -190,7 +190,7 @@ namespace CALLAZA.Base.DBGenerSql
                 {
                     if (!CALLAZA_m_CreateIndexes(callaza_a_dsClassDataset, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, out callaza_l_sErrorMessage))
                     {
-                        callaza_l_bChyby = false;
+                        callaza_l_bOK = false;
                         callaza_a_sErrorMessage = callaza_l_sErrorMessage;
                     }
                 }
@@ -198,7 +198,7 @@ namespace CALLAZA.Base.DBGenerSql
                 // Storno, zruseni create!
                 if (callaza_i_bStorno)
                 {
-                    callaza_l_bChyby = false;
+                    callaza_l_bOK = false;
                     CALLAZA_m_WriteLog(callaza_i_sStorno);
                     // Zobrazeni chyby
                     callaza_i_clsAddOn.CALLAZA_m_MessageBox(callaza_i_sBaseFormName, callaza_i_sStorno, 1, "", "", "");
@@ -206,7 +206,7 @@ namespace CALLAZA.Base.DBGenerSql
             }
             catch (System.Exception ex)
             {
-                callaza_l_bChyby = false;
+                callaza_l_bOK = false;
                 CALLAZA_m_WriteLog(ex.Message);
                 // Zobrazeni chyby
                 callaza_i_clsAddOn.CALLAZA_m_MessageBox(callaza_i_sBaseFormName, ex.Message, 1, "", "", "");
@@ -217,7 +217,7 @@ namespace CALLAZA.Base.DBGenerSql
                 CALLAZA_m_CloseLog();
             }
 
-            return callaza_l_bChyby;
+            return callaza_l_bOK;
         }
         #endregion
 
@@ -228,22 +228,22 @@ namespace CALLAZA.Base.DBGenerSql
         public bool CALLAZA_m_DBGenerObjects(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount)
         {
             // Nasteveni business logiky
-            bool callaza_l_bChyby;
+            bool callaza_l_bOK;
             try
             {
                 // Uvolneni pameti
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
-                callaza_l_bChyby = true;
+                callaza_l_bOK = true;
 
                 // Vytvoreni uzivatelskych objektu
                 if (!CALLAZA_m_CreateUserObjects(callaza_a_dsClassDataset, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount))
-                    callaza_l_bChyby = false;
+                    callaza_l_bOK = false;
 
                 // Storno, zruseni create!
                 if (callaza_i_bStorno)
                 {
-                    callaza_l_bChyby = false;
+                    callaza_l_bOK = false;
                     CALLAZA_m_WriteLog(callaza_i_sStorno);
                     // Zobrazeni chyby
                     callaza_i_clsAddOn.CALLAZA_m_MessageBox(callaza_i_sBaseFormName, callaza_i_sStorno, 1, "", "", "");
@@ -251,7 +251,7 @@ namespace CALLAZA.Base.DBGenerSql
             }
             catch (System.Exception ex)
             {
-                callaza_l_bChyby = false;
+                callaza_l_bOK = false;
                 CALLAZA_m_WriteLog(ex.Message);
                 // Zobrazeni chyby
                 callaza_i_clsAddOn.CALLAZA_m_MessageBox(callaza_i_sBaseFormName, ex.Message, 1, "", "", "");
@@ -262,7 +262,7 @@ namespace CALLAZA.Base.DBGenerSql
                 CALLAZA_m_CloseLog();
             }
 
-            return callaza_l_bChyby;
+            return callaza_l_bOK;
         }
         #endregion
 
@@ -642,7 +642,7 @@ namespace CALLAZA.Base.DBGenerSql
         /// <summary>
         /// CALLAZA_DBGenerSQL :: Create User Field :: Zalozeni noveho UDF.
         /// </summary>
-        private bool CALLAZA_m_CreateUserField(UserFieldsMD callaza_a_sboUserFieldsMD, string callaza_a_sTableName, string callaza_a_sUserFieldName, string callaza_a_sDescription, string callaza_a_sBoFieldTypes, string callaza_a_sBoFldSubTypes, string callaza_a_sSize, string callaza_a_sDefaultValue, ref string callaza_a_sInsertingCurrentMessage)
+        private bool CALLAZA_m_CreateUserField(UserFieldsMD callaza_a_sboUserFieldsMD, string callaza_a_sTableName, string callaza_a_sUserFieldName, string callaza_a_sDescription, string callaza_a_sBoFieldTypes, string callaza_a_sBoFldSubTypes, string callaza_a_sSize, string callaza_a_sDefaultValue, ref string callaza_a_sProcessMessage)
         {
             // Deklarace promennych
             bool callaza_l_bOK = true;
@@ -653,8 +653,7 @@ namespace CALLAZA.Base.DBGenerSql
                 if ((callaza_a_sTableName.IndexOf(callaza_i_sPrefixNamespace) != -1) || ((callaza_i_sPrefixNamespace2 != "") && (callaza_a_sTableName.IndexOf(callaza_i_sPrefixNamespace2) != -1)))
                 {
                     // Systemova tabulka
-                    string callaza_l_sTableName = "@" + callaza_a_sTableName;
-                    callaza_a_sboUserFieldsMD.TableName = callaza_l_sTableName;
+                    callaza_a_sboUserFieldsMD.TableName = "@" + callaza_a_sTableName;
                 }
                 else
                 {
@@ -674,11 +673,11 @@ namespace CALLAZA.Base.DBGenerSql
                 int callaza_l_iCode = callaza_a_sboUserFieldsMD.Add();
 
                 if (callaza_l_iCode == 0)
-                    callaza_a_sInsertingCurrentMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sGenOK;
+                    callaza_a_sProcessMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sGenOK;
                 else
                 {
                     callaza_l_bOK = false;
-                    callaza_a_sInsertingCurrentMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sGenChyba;
+                    callaza_a_sProcessMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sGenChyba;
                     CALLAZA_m_ErrorWriteLog("CreateUserField");
                 }
             }
@@ -697,7 +696,7 @@ namespace CALLAZA.Base.DBGenerSql
         /// <summary>
         /// CALLAZA_DBGenerSQL :: Modify User Field :: Modifikace UDF.
         /// </summary>
-        private bool CALLAZA_m_ModifyUserField(UserFieldsMD callaza_a_sboUserFieldsMD, string callaza_a_sTableName, string callaza_a_sUserFieldName, string callaza_a_sDescription, string callaza_a_sBoFieldTypes, string callaza_a_sBoFldSubTypes, string callaza_a_sSize, string callaza_a_sDefaultValue, ref string callaza_a_sInsertingCurrentMessage)
+        private bool CALLAZA_m_ModifyUserField(UserFieldsMD callaza_a_sboUserFieldsMD, string callaza_a_sTableName, string callaza_a_sUserFieldName, string callaza_a_sDescription, string callaza_a_sBoFieldTypes, string callaza_a_sBoFldSubTypes, string callaza_a_sSize, string callaza_a_sDefaultValue, ref string callaza_a_sProcessMessage)
         {
             // Deklarace promennych
             bool callaza_l_bOK = true;
@@ -765,30 +764,30 @@ namespace CALLAZA.Base.DBGenerSql
 
                         // Modifikace UDF
                         if (callaza_l_bSizeErr)
-                            callaza_a_sInsertingCurrentMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sExist;
+                            callaza_a_sProcessMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sExist;
                         else if (callaza_l_bMod)
                         {
                             int callaza_l_iCode = callaza_a_sboUserFieldsMD.Update();
                             if (callaza_l_iCode == 0)
-                                callaza_a_sInsertingCurrentMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sModOK;
+                                callaza_a_sProcessMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sModOK;
                             else
                             {
                                 callaza_l_bOK = false;
-                                callaza_a_sInsertingCurrentMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sGenChyba;
+                                callaza_a_sProcessMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sGenChyba;
                                 CALLAZA_m_ErrorWriteLog("ModifyUserField");
                             }
                         }
                         else
-                            callaza_a_sInsertingCurrentMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sExist;
+                            callaza_a_sProcessMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sExist;
                     }
                     else
                     {
-                        callaza_a_sInsertingCurrentMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sExist;
+                        callaza_a_sProcessMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sExist;
                     }
                 }
                 else
                 {
-                    callaza_a_sInsertingCurrentMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sExist;
+                    callaza_a_sProcessMessage = "{" + callaza_a_sTableName + "} -> U_" + callaza_a_sUserFieldName + callaza_i_sDistance + callaza_i_sExist;
                 }
             }
             catch (System.Exception ex)
@@ -1035,7 +1034,7 @@ namespace CALLAZA.Base.DBGenerSql
             callaza_a_sErrorMessage = string.Empty;
             string callaza_l_sProcedure = string.Empty;
             string callaza_l_sProcedureContent = string.Empty;
-            string callaza_l_sAttDescription = "CLCreate" + callaza_i_clsAddOn.CALLAZA_p_LngSpecCL;
+            string callaza_l_sCondition = "CLCreate" + callaza_i_clsAddOn.CALLAZA_p_LngSpecCL;
             bool callaza_l_bFirst = true;
             long callaza_l_iMaxCounter = callaza_a_iMaxCounter;
             long callaza_l_iIncrementCount = callaza_a_iIncrementCount;
@@ -1045,7 +1044,7 @@ namespace CALLAZA.Base.DBGenerSql
             try
             {
                 // Nacteni informaci
-                for (int callaza_l_iProcedureIndex = callaza_a_dsClassDataset.Tables["procedure"].Rows.Count, callaza_l_iProcedureCounter = 1; callaza_l_iProcedureCounter <= callaza_l_iProcedureIndex; callaza_l_iProcedureCounter++)
+                for (int callaza_l_iProcedureCount = callaza_a_dsClassDataset.Tables["procedure"].Rows.Count, callaza_l_iProcedureCounter = 1; callaza_l_iProcedureCounter <= callaza_l_iProcedureCount; callaza_l_iProcedureCounter++)
                 {
                     // Test na zruseni create
                     if (callaza_i_bStorno)
@@ -1067,11 +1066,11 @@ namespace CALLAZA.Base.DBGenerSql
                     callaza_l_sInsertingCurrentMessage = callaza_l_sProcedure;
                     // Test na volitelnost vytvareni
                     callaza_l_bFirst = true;
-                    if (callaza_a_dsClassDataset.Tables["procedure"].Columns.Contains(callaza_l_sAttDescription))
+                    if (callaza_a_dsClassDataset.Tables["procedure"].Columns.Contains(callaza_l_sCondition))
                     {
                         // A value of "NO" in the language-specific CLCreate column skips the item.
                         // Any other value, or a missing column, creates it.
-                        if (callaza_l_drRow[0][callaza_l_sAttDescription].ToString().ToUpper() == "NO")
+                        if (callaza_l_drRow[0][callaza_l_sCondition].ToString().ToUpper() == "NO")
                             callaza_l_bFirst = false;
                     }
 
@@ -1117,8 +1116,8 @@ namespace CALLAZA.Base.DBGenerSql
                 // Keeps only the text after the last ']', dropping bracketed provider prefixes. If
                 // there is no ']', LastIndexOf returns -1 and Substring(0) keeps the whole
                 // message.
-                int idxPos = callaza_a_sErrorMessage.LastIndexOf("]");
-                callaza_a_sErrorMessage = callaza_a_sErrorMessage.Substring(idxPos + 1);
+                int callaza_l_iPos = callaza_a_sErrorMessage.LastIndexOf("]");
+                callaza_a_sErrorMessage = callaza_a_sErrorMessage.Substring(callaza_l_iPos + 1);
 
                 CALLAZA_m_WriteLog(callaza_a_sErrorMessage);
                 // Zobrazeni chyby
@@ -1142,7 +1141,7 @@ namespace CALLAZA.Base.DBGenerSql
             callaza_a_sErrorMessage = string.Empty;
             string callaza_l_sFunction = string.Empty;
             string callaza_l_sFunctionContent = string.Empty;
-            string callaza_l_sAttDescription = "CLCreate" + callaza_i_clsAddOn.CALLAZA_p_LngSpecCL;
+            string callaza_l_sCondition = "CLCreate" + callaza_i_clsAddOn.CALLAZA_p_LngSpecCL;
             bool callaza_l_bFirst = true;
             long callaza_l_iMaxCounter = callaza_a_iMaxCounter;
             long callaza_l_iIncrementCount = callaza_a_iIncrementCount;
@@ -1152,7 +1151,7 @@ namespace CALLAZA.Base.DBGenerSql
             try
             {
                 // Nacteni informaci
-                for (int callaza_l_iFunctionIndex = callaza_a_dsClassDataset.Tables["function"].Rows.Count, callaza_l_iFunctionCounter = 1; callaza_l_iFunctionCounter <= callaza_l_iFunctionIndex; callaza_l_iFunctionCounter++)
+                for (int callaza_l_iFunctionCount = callaza_a_dsClassDataset.Tables["function"].Rows.Count, callaza_l_iFunctionCounter = 1; callaza_l_iFunctionCounter <= callaza_l_iFunctionCount; callaza_l_iFunctionCounter++)
                 {
                     // Test na zruseni create
                     if (callaza_i_bStorno)
@@ -1174,9 +1173,9 @@ namespace CALLAZA.Base.DBGenerSql
                     callaza_l_sInsertingCurrentMessage = callaza_l_sFunction;
                     // Test na volitelnost vytvareni
                     callaza_l_bFirst = true;
-                    if (callaza_a_dsClassDataset.Tables["function"].Columns.Contains(callaza_l_sAttDescription))
+                    if (callaza_a_dsClassDataset.Tables["function"].Columns.Contains(callaza_l_sCondition))
                     {
-                        if (callaza_l_drRow[0][callaza_l_sAttDescription].ToString().ToUpper() == "NO")
+                        if (callaza_l_drRow[0][callaza_l_sCondition].ToString().ToUpper() == "NO")
                             callaza_l_bFirst = false;
                     }
 
@@ -1215,8 +1214,8 @@ namespace CALLAZA.Base.DBGenerSql
                 }
 
                 callaza_a_sErrorMessage = ex.Message;
-                int idxPos = callaza_a_sErrorMessage.LastIndexOf("]");
-                callaza_a_sErrorMessage = callaza_a_sErrorMessage.Substring(idxPos + 1);
+                int callaza_l_iPos = callaza_a_sErrorMessage.LastIndexOf("]");
+                callaza_a_sErrorMessage = callaza_a_sErrorMessage.Substring(callaza_l_iPos + 1);
 
                 CALLAZA_m_WriteLog(callaza_a_sErrorMessage);
                 // Zobrazeni chyby
@@ -1249,7 +1248,7 @@ namespace CALLAZA.Base.DBGenerSql
             try
             {
                 // Nacteni informaci
-                for (int callaza_l_iIndexIndex = callaza_a_dsClassDataset.Tables["index"].Rows.Count, callaza_l_iIndexCounter = 1; callaza_l_iIndexCounter <= callaza_l_iIndexIndex; callaza_l_iIndexCounter++)
+                for (int callaza_l_iIndexCount = callaza_a_dsClassDataset.Tables["index"].Rows.Count, callaza_l_iIndexCounter = 1; callaza_l_iIndexCounter <= callaza_l_iIndexCount; callaza_l_iIndexCounter++)
                 {
                     // Test na zruseni create
                     if (callaza_i_bStorno)
@@ -1302,8 +1301,8 @@ namespace CALLAZA.Base.DBGenerSql
                 }
 
                 callaza_a_sErrorMessage = ex.Message;
-                int idxPos = callaza_a_sErrorMessage.LastIndexOf("]");
-                callaza_a_sErrorMessage = callaza_a_sErrorMessage.Substring(idxPos + 1);
+                int callaza_l_iPos = callaza_a_sErrorMessage.LastIndexOf("]");
+                callaza_a_sErrorMessage = callaza_a_sErrorMessage.Substring(callaza_l_iPos + 1);
 
                 CALLAZA_m_WriteLog(callaza_a_sErrorMessage);
                 // Zobrazeni chyby
@@ -1379,7 +1378,7 @@ namespace CALLAZA.Base.DBGenerSql
             string callaza_l_sNewQuery = string.Empty;
             // Each command runs on its own through EXEC, so this setting is issued around each
             // create rather than once per batch.
-            string callaza_l_sDeleteQuery = "EXEC ('SET ANSI_NULLS ON')";
+            string callaza_l_sAnsiNullsQuery = "EXEC ('SET ANSI_NULLS ON')";
             string callaza_l_sOldQueryProcedure = "DROP PROCEDURE [dbo].[callaza_parameter]";
             string callaza_l_sOldQueryFunction = "DROP FUNCTION [dbo].[callaza_parameter]";
             // The table name is placed into the DROP INDEX text unescaped, as the form
@@ -1419,7 +1418,7 @@ namespace CALLAZA.Base.DBGenerSql
                     callaza_l_sNewQuery = "EXEC " + callaza_l_sQueryOld;
                     callaza_i_clsAddOn.CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_l_sNewQuery);
                 }
-                callaza_i_clsAddOn.CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_l_sDeleteQuery);
+                callaza_i_clsAddOn.CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_l_sAnsiNullsQuery);
 
                 // Vytvoreni procedury
                 callaza_l_sProcedureContent = callaza_l_sProcedureContent.Replace("'", "''");
@@ -1427,7 +1426,7 @@ namespace CALLAZA.Base.DBGenerSql
 
                 callaza_l_sNewQuery = "EXEC " + callaza_l_sProcedureContent;
                 callaza_i_clsAddOn.CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_l_sNewQuery);
-                callaza_i_clsAddOn.CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_l_sDeleteQuery);
+                callaza_i_clsAddOn.CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_l_sAnsiNullsQuery);
             }
             catch (System.Exception ex)
             {
@@ -1622,7 +1621,6 @@ namespace CALLAZA.Base.DBGenerSql
                             {
                                 // The collection is taken from the current metadata object for
                                 // every object.
-                                callaza_l_sboUserObjectMD_ChildTables = null;
                                 callaza_l_sboUserObjectMD_ChildTables = callaza_l_sboUserObjectsMD.ChildTables;
                                 string callaza_l_sCALLAZAColChildTableName = "";
                                 string callaza_l_sCALLAZAColChildLogTableName = "";
@@ -1651,7 +1649,6 @@ namespace CALLAZA.Base.DBGenerSql
                             callaza_l_drFindColumns = callaza_l_drTableRow.GetChildRows(callaza_l_sParentFindColumns);
                             if (callaza_l_drFindColumns.Length > 0)
                             {
-                                callaza_l_sboUserObjectMD_FindColumns = null;
                                 callaza_l_sboUserObjectMD_FindColumns = callaza_l_sboUserObjectsMD.FindColumns;
                                 string callaza_l_sCALLAZAColFindColumnAlias = "";
                                 string callaza_l_sCALLAZAColFindColumnDescription = "";
@@ -1742,15 +1739,15 @@ namespace CALLAZA.Base.DBGenerSql
                                 // generated, as one without an enhanced form is.
                                 if (callaza_l_bEnhancedForm)
                                 {
-                                    string callaza_l_CALLAZAUpdateFormSrf = CALLAZA_m_UpdateFormSrf(callaza_l_sCode, callaza_l_sFormSRF);
-                                    if (callaza_l_CALLAZAUpdateFormSrf != "")
+                                    string callaza_l_sFormSrfError = CALLAZA_m_UpdateFormSrf(callaza_l_sCode, callaza_l_sFormSRF);
+                                    if (callaza_l_sFormSrfError != "")
                                     {
                                         callaza_l_bOK = false;
                                         callaza_l_sProcessMessage = CALLAZA_m_AlignMessage("{" + callaza_l_sCode + "}" + callaza_i_sDistance + callaza_i_sGenChyba, callaza_i_sDistance);
                                         // Both messages go to the log through AlignMessage. The
                                         // progress event receives only the second one, which holds
                                         // the form error.
-                                        callaza_l_sProcessMessage = CALLAZA_m_AlignMessage(" (" + callaza_l_CALLAZAUpdateFormSrf + ")", callaza_i_sDistance);
+                                        callaza_l_sProcessMessage = CALLAZA_m_AlignMessage(" (" + callaza_l_sFormSrfError + ")", callaza_i_sDistance);
                                     }
                                     else
                                         callaza_l_sProcessMessage = CALLAZA_m_AlignMessage("{" + callaza_l_sCode + "}" + callaza_i_sDistance + callaza_i_sGenOK, callaza_i_sDistance);
@@ -1860,7 +1857,6 @@ namespace CALLAZA.Base.DBGenerSql
                                 // Zalozeni dalsich tabulek
                                 if (callaza_l_drChildTables.Length > 0)
                                 {
-                                    callaza_l_sboUserObjectMD_ChildTables = null;
                                     callaza_l_sboUserObjectMD_ChildTables = callaza_l_sboUserObjectsMD.ChildTables;
                                     string callaza_l_sCALLAZAColChildTableName = "";
                                     string callaza_l_sCALLAZAColChildLogTableName = "";
@@ -1887,7 +1883,6 @@ namespace CALLAZA.Base.DBGenerSql
                                 callaza_l_drFindColumns = callaza_l_drTableRow.GetChildRows(callaza_l_sParentFindColumns);
                                 if (callaza_l_drFindColumns.Length > 0)
                                 {
-                                    callaza_l_sboUserObjectMD_FindColumns = null;
                                     callaza_l_sboUserObjectMD_FindColumns = callaza_l_sboUserObjectsMD.FindColumns;
                                     string callaza_l_sCALLAZAColFindColumnAlias = "";
                                     string callaza_l_sCALLAZAColFindColumnDescription = "";
@@ -1973,12 +1968,12 @@ namespace CALLAZA.Base.DBGenerSql
                                 {
                                     if (callaza_l_bEnhancedForm)
                                     {
-                                        string callaza_l_CALLAZAUpdateFormSrf = CALLAZA_m_UpdateFormSrf(callaza_l_sCode, callaza_l_sFormSRF);
-                                        if (callaza_l_CALLAZAUpdateFormSrf != "")
+                                        string callaza_l_sFormSrfError = CALLAZA_m_UpdateFormSrf(callaza_l_sCode, callaza_l_sFormSRF);
+                                        if (callaza_l_sFormSrfError != "")
                                         {
                                             callaza_l_bOK = false;
                                             callaza_l_sProcessMessage = CALLAZA_m_AlignMessage("{" + callaza_l_sCode + "}" + callaza_i_sDistance + callaza_i_sGenChyba, callaza_i_sDistance);
-                                            callaza_l_sProcessMessage = CALLAZA_m_AlignMessage(" (" + callaza_l_CALLAZAUpdateFormSrf + ")", callaza_i_sDistance);
+                                            callaza_l_sProcessMessage = CALLAZA_m_AlignMessage(" (" + callaza_l_sFormSrfError + ")", callaza_i_sDistance);
                                         }
                                         else
                                             callaza_l_sProcessMessage = CALLAZA_m_AlignMessage("{" + callaza_l_sCode + "}" + callaza_i_sDistance + callaza_i_sExist, callaza_i_sDistance);
@@ -2083,12 +2078,12 @@ namespace CALLAZA.Base.DBGenerSql
         /// <summary>
         /// CALLAZA_DBGenerSQL :: OnInserting.
         /// </summary>
-        private void CALLAZA_m_OnInserting(CALLAZA_InsertingEventArgs callaza_EventArgs)
+        private void CALLAZA_m_OnInserting(CALLAZA_InsertingEventArgs callaza_a_EventArgs)
         {
             // The handler is optional, and progress is raised only when a subscriber exists.
             if (callaza_Inserting != null)
             {
-                callaza_Inserting(this, callaza_EventArgs);
+                callaza_Inserting(this, callaza_a_EventArgs);
             }
         }
         #endregion
@@ -2141,7 +2136,7 @@ namespace CALLAZA.Base.DBGenerSql
         private void CALLAZA_m_CreateLog(bool callaza_a_bCreate, ArrayList callaza_a_alVersions)
         {
             int callaza_l_iSpace;
-            int callaza_l_iLegth;
+            int callaza_l_iHalf;
             string callaza_l_sErrMsg;
 
             try
@@ -2152,7 +2147,7 @@ namespace CALLAZA.Base.DBGenerSql
                     // The versions list holds the old values in its first half and the new values
                     // in its second half. With 8 entries the half is 4, so the old add-on version
                     // is index 0 and the new one is index 4.
-                    callaza_l_iLegth = callaza_a_alVersions.Count / 2;
+                    callaza_l_iHalf = callaza_a_alVersions.Count / 2;
                     // The Log Files should be placed at this location
                     callaza_i_sLogFile = callaza_i_clsAddOn.CALLAZA_p_ReportsDirectoryPath;
                     callaza_i_sLogFile += "DBGENER";
@@ -2166,15 +2161,15 @@ namespace CALLAZA.Base.DBGenerSql
                     callaza_i_strWriter.WriteLine("Add-on Name          = " + callaza_i_clsAddOn.CALLAZA_p_AddOnName);
                     callaza_i_strWriter.WriteLine("");
                     callaza_i_strWriter.WriteLine("                       " + "Old Version".PadRight(callaza_l_iSpace, ' ') + "New Version");
-                    callaza_i_strWriter.WriteLine("Add-on               = " + callaza_a_alVersions[0].ToString().PadRight(callaza_l_iSpace, ' ') + callaza_a_alVersions[callaza_l_iLegth].ToString());
-                    callaza_i_strWriter.WriteLine("Structure            = " + callaza_a_alVersions[1].ToString().PadRight(callaza_l_iSpace, ' ') + callaza_a_alVersions[1 + callaza_l_iLegth].ToString());
-                    callaza_i_strWriter.WriteLine("Stored Procedures    = " + callaza_a_alVersions[2].ToString().PadRight(callaza_l_iSpace, ' ') + callaza_a_alVersions[2 + callaza_l_iLegth].ToString());
-                    callaza_i_strWriter.WriteLine("User-Defined Objects = " + callaza_a_alVersions[3].ToString().PadRight(callaza_l_iSpace, ' ') + callaza_a_alVersions[3 + callaza_l_iLegth].ToString());
+                    callaza_i_strWriter.WriteLine("Add-on               = " + callaza_a_alVersions[0].ToString().PadRight(callaza_l_iSpace, ' ') + callaza_a_alVersions[callaza_l_iHalf].ToString());
+                    callaza_i_strWriter.WriteLine("Structure            = " + callaza_a_alVersions[1].ToString().PadRight(callaza_l_iSpace, ' ') + callaza_a_alVersions[1 + callaza_l_iHalf].ToString());
+                    callaza_i_strWriter.WriteLine("Stored Procedures    = " + callaza_a_alVersions[2].ToString().PadRight(callaza_l_iSpace, ' ') + callaza_a_alVersions[2 + callaza_l_iHalf].ToString());
+                    callaza_i_strWriter.WriteLine("User-Defined Objects = " + callaza_a_alVersions[3].ToString().PadRight(callaza_l_iSpace, ' ') + callaza_a_alVersions[3 + callaza_l_iHalf].ToString());
                     // The code-list row exists only when each half holds more than four entries,
                     // that is, when the list has at least 10 items.
-                    if (callaza_l_iLegth > 4)
+                    if (callaza_l_iHalf > 4)
                     {
-                        callaza_i_strWriter.WriteLine("Code List            = " + callaza_a_alVersions[4].ToString().PadRight(callaza_l_iSpace, ' ') + callaza_a_alVersions[4 + callaza_l_iLegth].ToString());
+                        callaza_i_strWriter.WriteLine("Code List            = " + callaza_a_alVersions[4].ToString().PadRight(callaza_l_iSpace, ' ') + callaza_a_alVersions[4 + callaza_l_iHalf].ToString());
                     }
                     callaza_i_strWriter.WriteLine("");
                     callaza_i_strWriter.WriteLine("Company Name         = " + callaza_i_sboCompany.CompanyName);
@@ -2244,10 +2239,10 @@ namespace CALLAZA.Base.DBGenerSql
         private void CALLAZA_m_ErrorWriteLog(string callaza_a_sSource)
         {
             string callaza_l_sErrMsg = "";
-            int callaza_l_sErrCode;
+            int callaza_l_iErrCode;
             // Reads the last DI API error, which describes the Add or Update that just failed.
-            callaza_i_sboCompany.GetLastError(out callaza_l_sErrCode, out callaza_l_sErrMsg);
-            CALLAZA_m_WriteLog(callaza_a_sSource + " :: ErrorCode=" + callaza_l_sErrCode.ToString() + " Description=" + callaza_l_sErrMsg);
+            callaza_i_sboCompany.GetLastError(out callaza_l_iErrCode, out callaza_l_sErrMsg);
+            CALLAZA_m_WriteLog(callaza_a_sSource + " :: ErrorCode=" + callaza_l_iErrCode.ToString() + " Description=" + callaza_l_sErrMsg);
         }
         #endregion
 
