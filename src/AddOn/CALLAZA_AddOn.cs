@@ -266,7 +266,7 @@ namespace CALLAZA.Base.AddOn
         private string callaza_i_sAddOnPrefix;
         private string callaza_i_sCompanyFileVersion;
         private bool callaza_i_bTransactional = false;
-        private bool callaza_i_sAddonVersionChanged = false;
+        private bool callaza_i_bAddonVersionChanged = false;
         private string callaza_i_sCompanySPFileVersion;
         private string callaza_i_sCompanyOBFileVersion;
         private bool callaza_i_bCompanyTestOK = false;
@@ -396,7 +396,7 @@ namespace CALLAZA.Base.AddOn
         public CALLAZA_Menu CALLAZA_p_Menu { get { return callaza_i_clsMenu; } set { callaza_i_clsMenu = value; } }
         public CALLAZA_Menu CALLAZA_p_CurrentMenu { get { return callaza_i_clsCurrentMenu; } }
         public CALLAZA_Bussiness CALLAZA_p_Bussiness { get { return callaza_i_clsBussiness; } }
-        public bool CALLAZA_p_AddonVersionChanged { get { return callaza_i_sAddonVersionChanged; } set { callaza_i_sAddonVersionChanged = value; } }
+        public bool CALLAZA_p_AddonVersionChanged { get { return callaza_i_bAddonVersionChanged; } set { callaza_i_bAddonVersionChanged = value; } }
         public string CALLAZA_p_CompanyFileVersion { get { return callaza_i_sCompanyFileVersion; } set { callaza_i_sCompanyFileVersion = value; } }
         public string CALLAZA_p_CompanySPFileVersion { get { return callaza_i_sCompanySPFileVersion; } set { callaza_i_sCompanySPFileVersion = value; } }
         public string CALLAZA_p_CompanyOBFileVersion { get { return callaza_i_sCompanyOBFileVersion; } set { callaza_i_sCompanyOBFileVersion = value; } }
@@ -931,8 +931,7 @@ namespace CALLAZA.Base.AddOn
         /// </summary>
         public string CALLAZA_m_AssignSboFormEvents(string callaza_a_sFormSRF)
         {
-            callaza_a_sFormSRF = CALLAZA_m_AssignSboFormEvent(callaza_a_sFormSRF);
-            return callaza_a_sFormSRF;
+            return CALLAZA_m_AssignSboFormEvent(callaza_a_sFormSRF);
         }
 
         /// <summary>
@@ -1150,8 +1149,8 @@ namespace CALLAZA.Base.AddOn
         }
 
         /// <summary>
-        /// Returns the selected folder, or the dialog's previous SelectedPath ("" at first) when
-        /// cancelled, because the result is read whatever button was pressed.
+        /// Returns the selected folder, or "" when cancelled, because the result is read whatever
+        /// button was pressed.
         /// </summary>
         public string CALLAZA_m_FolderBrowserDialog(Environment.SpecialFolder callaza_a_eRootFolder, string callaza_a_sDescription,
                                                 Form callaza_a_sboParentForm)
@@ -2221,7 +2220,7 @@ namespace CALLAZA.Base.AddOn
         /// </summary>
         public string CALLAZA_m_CompanyGetLastErrorMessage()
         {
-            string callaza_m_sMessage = "";
+            string callaza_l_sMessage = "";
             try
             {
                 // internal parameters
@@ -2229,13 +2228,13 @@ namespace CALLAZA.Base.AddOn
                 string callaza_l_sErrMsg;
 
                 callaza_i_sboCompany.GetLastError(out callaza_l_iErrCode, out callaza_l_sErrMsg);
-                callaza_m_sMessage = "ErrorCode: " + callaza_l_iErrCode.ToString() + "; Description: " + callaza_l_sErrMsg;
+                callaza_l_sMessage = "ErrorCode: " + callaza_l_iErrCode.ToString() + "; Description: " + callaza_l_sErrMsg;
             }
             catch (Exception callaza_a_e)
             {
                 throw new Exception(callaza_i_sBaseFormName + " :: CompanyGetLastErrorMessage :: " + callaza_a_e.Message);
             }
-            return callaza_m_sMessage;
+            return callaza_l_sMessage;
         }
 
         /// <summary>
@@ -2246,7 +2245,7 @@ namespace CALLAZA.Base.AddOn
         /// </summary>
         public int CALLAZA_m_CompanyConnect(string callaza_a_sMode)
         {
-            int callaza_m_iReturnVal;
+            int callaza_l_iReturnVal;
             string callaza_l_sCompany = callaza_i_sboApplication.Company.DatabaseName;
 
             try
@@ -2269,22 +2268,22 @@ namespace CALLAZA.Base.AddOn
                     // Support of SSO
                     callaza_l_sContextCookie = callaza_i_sboCompany.GetContextCookie();
                     callaza_l_sConnectionContext = callaza_i_sboApplication.Company.GetConnectionContext(callaza_l_sContextCookie);
-                    callaza_m_iReturnVal = callaza_i_sboCompany.SetSboLoginContext(callaza_l_sConnectionContext);
+                    callaza_l_iReturnVal = callaza_i_sboCompany.SetSboLoginContext(callaza_l_sConnectionContext);
 
-                    if (callaza_m_iReturnVal != 0)
+                    if (callaza_l_iReturnVal != 0)
                     {
                         throw new Exception(CALLAZA_m_CompanyGetLastErrorMessage());
                     }
 
-                    callaza_m_iReturnVal = callaza_i_sboCompany.Connect();
-                    if (callaza_m_iReturnVal != 0)
+                    callaza_l_iReturnVal = callaza_i_sboCompany.Connect();
+                    if (callaza_l_iReturnVal != 0)
                     {
                         throw new Exception(CALLAZA_m_CompanyGetLastErrorMessage());
                     }
                 }
                 else
                 {
-                    callaza_m_iReturnVal = 0;
+                    callaza_l_iReturnVal = 0;
                 }
             }
             catch (Exception callaza_a_e)
@@ -2292,7 +2291,7 @@ namespace CALLAZA.Base.AddOn
                 throw new Exception("Database: " + callaza_l_sCompany + "; " + callaza_a_e.Message);
             }
 
-            return callaza_m_iReturnVal;
+            return callaza_l_iReturnVal;
         }
 
         /// <summary>
@@ -2319,7 +2318,7 @@ namespace CALLAZA.Base.AddOn
         /// </summary>
         protected bool CALLAZA_m_CompanyTestConnectivity()
         {
-            bool callaza_m_bOK = false;
+            bool callaza_l_bOK = false;
             int callaza_l_numRepet = 180;
 
             try
@@ -2330,7 +2329,7 @@ namespace CALLAZA.Base.AddOn
                     {
                         if (CALLAZA_m_CompanyConnect(callaza_i_sConnectMode) == 0)
                         {
-                            callaza_m_bOK = true;
+                            callaza_l_bOK = true;
                             break;
                         }
                     }
@@ -2351,7 +2350,7 @@ namespace CALLAZA.Base.AddOn
             {
                 throw callaza_a_e;
             }
-            return callaza_m_bOK;
+            return callaza_l_bOK;
         }
 
         /// <summary>
@@ -2739,7 +2738,7 @@ namespace CALLAZA.Base.AddOn
                         BubbleEvent = false;
                         return;
                     }
-                    // maintenance of callaza_m_FormsCollection
+                    // maintenance of callaza_i_htFormsCollection
                     if (pVal.EventType == BoEventTypes.et_FORM_CLOSE && !pVal.Before_Action &&
                         sFormUID.ToUpper() != "CALLAZA_SAPFORM")
                     {
@@ -2842,7 +2841,7 @@ namespace CALLAZA.Base.AddOn
             callaza_l_clsFormBase.CALLAZA_p_OpenFileDialog.InitialDirectory = callaza_i_sOpenFileDialogInitialDirectory;
             callaza_l_clsFormBase.CALLAZA_p_OpenFileDialog.Filter = callaza_i_sOpenFileDialogFilter;
 
-            callaza_l_clsFormBase.ShowInTaskbar = true; // for ParentShow method
+            callaza_l_clsFormBase.ShowInTaskbar = true;
             callaza_l_clsFormBase.Name = CALLAZA_p_AddOnName;
             callaza_l_clsFormBase.Text = CALLAZA_p_AddOnName;
             callaza_l_clsFormBase.Select();
@@ -2878,7 +2877,7 @@ namespace CALLAZA.Base.AddOn
                 callaza_l_clsFormBase.CALLAZA_p_SaveFileDialog.OverwritePrompt = false;
                 callaza_l_clsFormBase.CALLAZA_p_StringToSave = callaza_i_sStringToSave;
                 callaza_l_clsFormBase.Show();
-                callaza_l_clsFormBase.ShowInTaskbar = true; // for ParentShow method
+                callaza_l_clsFormBase.ShowInTaskbar = true;
                 callaza_l_clsFormBase.Name = CALLAZA_p_AddOnName;
                 callaza_l_clsFormBase.Text = CALLAZA_p_AddOnName;
                 callaza_l_clsFormBase.Select();
@@ -2932,7 +2931,7 @@ namespace CALLAZA.Base.AddOn
                 callaza_l_clsFormBase.CALLAZA_p_SaveFileDialog.OverwritePrompt = false;
 
                 callaza_l_clsFormBase.Show();
-                callaza_l_clsFormBase.ShowInTaskbar = true; // for ParentShow method
+                callaza_l_clsFormBase.ShowInTaskbar = true;
                 callaza_l_clsFormBase.Name = CALLAZA_p_AddOnName;
                 callaza_l_clsFormBase.Text = CALLAZA_p_AddOnName;
                 callaza_l_clsFormBase.Select();
@@ -2981,7 +2980,7 @@ namespace CALLAZA.Base.AddOn
             callaza_l_clsFormBase.CALLAZA_p_FolderBrowserDialog.Description = callaza_i_sDescription;
             callaza_l_clsFormBase.CALLAZA_p_FolderBrowserDialog.RootFolder = callaza_i_enumFolderBrowserDialogRootFolder;
 
-            callaza_l_clsFormBase.ShowInTaskbar = true; // for ParentShow method
+            callaza_l_clsFormBase.ShowInTaskbar = true;
             callaza_l_clsFormBase.Name = CALLAZA_p_AddOnName;
             callaza_l_clsFormBase.Text = CALLAZA_p_AddOnName;
             callaza_l_clsFormBase.Select();
@@ -3004,7 +3003,7 @@ namespace CALLAZA.Base.AddOn
 
             // Configuration             
             callaza_l_clsFormBase.CALLAZA_p_PrintDialog.PrinterSettings = new PrinterSettings();
-            callaza_l_clsFormBase.ShowInTaskbar = true; // for ParentShow method
+            callaza_l_clsFormBase.ShowInTaskbar = true;
             callaza_l_clsFormBase.Name = CALLAZA_p_AddOnName;
             callaza_l_clsFormBase.Text = CALLAZA_p_AddOnName;
             callaza_l_clsFormBase.Select();
@@ -3196,7 +3195,7 @@ namespace CALLAZA.Base.AddOn
                     }
                 }
 
-                // TEMP folder for FileDialog
+                // Per-user form cache folder
                 if (!string.IsNullOrEmpty(callaza_i_sUserProfileTemp))
                 {
                     if (callaza_a_bInit)
@@ -3246,15 +3245,15 @@ namespace CALLAZA.Base.AddOn
                 if (!string.IsNullOrEmpty(callaza_i_sUserProfileTemp))
                 {
                     // internal parameters
-                    string callaza_l_sLicenceDeviceRoot = callaza_i_sUserProfileTemp + @"\" + callaza_i_sPrefixNamespace.Replace("_", "") + @"\" + callaza_i_sAddOnName;
-                    string[] callaza_l_asLicenceDeviceDirs;
+                    string callaza_l_sUserRoot = callaza_i_sUserProfileTemp + @"\" + callaza_i_sPrefixNamespace.Replace("_", "") + @"\" + callaza_i_sAddOnName;
+                    string[] callaza_l_asUserDirs;
                     ArrayList callaza_l_arlDestDirs = new ArrayList();
-                    callaza_l_asLicenceDeviceDirs = Directory.GetDirectories(callaza_l_sLicenceDeviceRoot);
-                    foreach (string callaza_l_sLicenceDeviceDir in callaza_l_asLicenceDeviceDirs)
+                    callaza_l_asUserDirs = Directory.GetDirectories(callaza_l_sUserRoot);
+                    foreach (string callaza_l_sUserDir in callaza_l_asUserDirs)
                     {
-                        if (Path.GetFileName(callaza_l_sLicenceDeviceDir) != callaza_i_sReportsDirectorySrc && Path.GetFileName(callaza_l_sLicenceDeviceDir) != callaza_i_sAddOnVersion.Replace(".", "_"))
+                        if (Path.GetFileName(callaza_l_sUserDir) != callaza_i_sReportsDirectorySrc && Path.GetFileName(callaza_l_sUserDir) != callaza_i_sAddOnVersion.Replace(".", "_"))
                         {
-                            callaza_l_arlDestDirs.Add(callaza_l_sLicenceDeviceDir);
+                            callaza_l_arlDestDirs.Add(callaza_l_sUserDir);
                         }
                     }
                     if (callaza_l_arlDestDirs.Count > 0)
@@ -3279,17 +3278,17 @@ namespace CALLAZA.Base.AddOn
         /// </summary>
         public void CALLAZA_m_HandleUserReports()
         {
-            string callaza_l_CDFReportPath = "";
+            string callaza_l_sReportPath = "";
             try
             {
-                callaza_l_CDFReportPath = CALLAZA_p_Bussiness.CALLAZA_m_GetNastavenia("U_CALLAZA_OUT");
+                callaza_l_sReportPath = CALLAZA_p_Bussiness.CALLAZA_m_GetNastavenia("U_CALLAZA_OUT");
             }
             catch { }
             try
             {
-                if (!string.IsNullOrEmpty(callaza_l_CDFReportPath))
+                if (!string.IsNullOrEmpty(callaza_l_sReportPath))
                 {
-                        callaza_i_sReportsDirectoryPath = callaza_l_CDFReportPath + (callaza_l_CDFReportPath.Substring(callaza_l_CDFReportPath.Length - 1, 1) == @"\" ? "" : @"\");
+                        callaza_i_sReportsDirectoryPath = callaza_l_sReportPath + (callaza_l_sReportPath.Substring(callaza_l_sReportPath.Length - 1, 1) == @"\" ? "" : @"\");
                     }
                     else if (!string.IsNullOrEmpty(callaza_i_sUserProfileTemp))
                     {
