@@ -12,18 +12,18 @@ using CALLAZA.Base.Record;
 
 namespace CALLAZA.Base.CodeListSql
 {
-    #region UDFFieldEventArgs
+    #region EventArgs
     /// <summary>
     /// Progress snapshot for one inserted row, with overall and per-table counters.
     /// </summary>
     public class CALLAZA_InsertingEventArgs : EventArgs
     {
-        private long callaza_loc_lInsertingProgressMaxValue = 0;
-        private long callaza_loc_lInsertingProgressCurrentValue = 0;
-        private long callaza_loc_lInsertingTableRowsCount = 0;
-        private long callaza_loc_lInsertingTableCurrentRow = 0;
-        private string callaza_loc_sInsertingCurrentTable = "";
-        private string callaza_loc_sProcessMessage = "";
+        private long callaza_i_lInsertingProgressMaxValue = 0;
+        private long callaza_i_lInsertingProgressCurrentValue = 0;
+        private long callaza_i_lInsertingTableRowsCount = 0;
+        private long callaza_i_lInsertingTableCurrentRow = 0;
+        private string callaza_i_sInsertingCurrentTable = "";
+        private string callaza_i_sProcessMessage = "";
 
 
         public CALLAZA_InsertingEventArgs(long callaza_a_lInsertingProgressMaxValue
@@ -32,7 +32,7 @@ namespace CALLAZA.Base.CodeListSql
                                            , string callaza_a_sProcessMessage)
             : this(callaza_a_lInsertingProgressMaxValue, callaza_a_lInsertingProgressCurrentValue, callaza_a_sInsertingCurrentTable, 0, 0)
         {
-            callaza_loc_sProcessMessage = callaza_a_sProcessMessage;
+            callaza_i_sProcessMessage = callaza_a_sProcessMessage;
         }
 
         public CALLAZA_InsertingEventArgs(long callaza_a_lInsertingProgressMaxValue
@@ -41,36 +41,36 @@ namespace CALLAZA.Base.CodeListSql
                                            , long callaza_a_lInsertingTableRowsCount
                                            , long callaza_a_lInsertingTableCurrentRow)
         {
-            callaza_loc_lInsertingProgressMaxValue = callaza_a_lInsertingProgressMaxValue;
-            callaza_loc_lInsertingProgressCurrentValue = callaza_a_lInsertingProgressCurrentValue;
-            callaza_loc_sInsertingCurrentTable = callaza_a_sInsertingCurrentTable;
-            callaza_loc_lInsertingTableRowsCount = callaza_a_lInsertingTableRowsCount;
-            callaza_loc_lInsertingTableCurrentRow = callaza_a_lInsertingTableCurrentRow;
+            callaza_i_lInsertingProgressMaxValue = callaza_a_lInsertingProgressMaxValue;
+            callaza_i_lInsertingProgressCurrentValue = callaza_a_lInsertingProgressCurrentValue;
+            callaza_i_sInsertingCurrentTable = callaza_a_sInsertingCurrentTable;
+            callaza_i_lInsertingTableRowsCount = callaza_a_lInsertingTableRowsCount;
+            callaza_i_lInsertingTableCurrentRow = callaza_a_lInsertingTableCurrentRow;
         }
 
         public long CALLAZA_p_InsertingProgressMaxValue
         {
-            get { return callaza_loc_lInsertingProgressMaxValue; }
+            get { return callaza_i_lInsertingProgressMaxValue; }
         }
         public long CALLAZA_p_InsertingProgressCurrentValue
         {
-            get { return callaza_loc_lInsertingProgressCurrentValue; }
+            get { return callaza_i_lInsertingProgressCurrentValue; }
         }
         public string CALLAZA_p_InsertingCurrentTable
         {
-            get { return callaza_loc_sInsertingCurrentTable; }
+            get { return callaza_i_sInsertingCurrentTable; }
         }
         public long CALLAZA_p_InsertingTableRowsCount
         {
-            get { return callaza_loc_lInsertingTableRowsCount; }
+            get { return callaza_i_lInsertingTableRowsCount; }
         }
         public long CALLAZA_p_InsertingTableCurrentRow
         {
-            get { return callaza_loc_lInsertingTableCurrentRow; }
+            get { return callaza_i_lInsertingTableCurrentRow; }
         }
         public string CALLAZA_p_ProcessMessage
         {
-            get { return callaza_loc_sProcessMessage; }
+            get { return callaza_i_sProcessMessage; }
         }
     }
 
@@ -79,31 +79,31 @@ namespace CALLAZA.Base.CodeListSql
     /// </summary>
     public class CALLAZA_DeletingEventArgs : EventArgs
     {
-        private long callaza_loc_lDeletingProgressMaxValue = 0;
-        private long callaza_loc_lDeletingProgressCurrentValue = 0;
-        private string callaza_loc_sDeletingCurrentTable = "";
+        private long callaza_i_lDeletingProgressMaxValue = 0;
+        private long callaza_i_lDeletingProgressCurrentValue = 0;
+        private string callaza_i_sDeletingCurrentTable = "";
 
 
         public CALLAZA_DeletingEventArgs(long callaza_a_lDeletingProgressMaxValue
                                            , long callaza_a_lDeletingProgressCurrentValue
                                            , string callaza_a_sDeletingCurrentTable)
         {
-            callaza_loc_lDeletingProgressMaxValue = callaza_a_lDeletingProgressMaxValue;
-            callaza_loc_lDeletingProgressCurrentValue = callaza_a_lDeletingProgressCurrentValue;
-            callaza_loc_sDeletingCurrentTable = callaza_a_sDeletingCurrentTable;
+            callaza_i_lDeletingProgressMaxValue = callaza_a_lDeletingProgressMaxValue;
+            callaza_i_lDeletingProgressCurrentValue = callaza_a_lDeletingProgressCurrentValue;
+            callaza_i_sDeletingCurrentTable = callaza_a_sDeletingCurrentTable;
         }
 
         public long CALLAZA_p_DeletingProgressMaxValue
         {
-            get { return callaza_loc_lDeletingProgressMaxValue; }
+            get { return callaza_i_lDeletingProgressMaxValue; }
         }
         public long CALLAZA_p_DeletingProgressCurrentValue
         {
-            get { return callaza_loc_lDeletingProgressCurrentValue; }
+            get { return callaza_i_lDeletingProgressCurrentValue; }
         }
         public string CALLAZA_p_DeletingCurrentTable
         {
-            get { return callaza_loc_sDeletingCurrentTable; }
+            get { return callaza_i_sDeletingCurrentTable; }
         }
     }
 
@@ -245,7 +245,7 @@ namespace CALLAZA.Base.CodeListSql
         /// read first and fixes the column types used to build the SQL.
         /// </summary>
         public void CALLAZA_m_InsertCodeListToSQL(string callaza_a_sCodeListPathAndNameXML
-                                        , ArrayList callaza_i_alTablesToInsert)
+                                        , ArrayList callaza_a_alTablesToInsert)
        {
            long callaza_loc_lInsertingProgressMaxValue = 0;
            long callaza_loc_lInsertingProgressCurrentValue = 0;
@@ -283,7 +283,7 @@ namespace CALLAZA.Base.CodeListSql
                callaza_loc_dsCodeList.ReadXml( callaza_a_sCodeListPathAndNameXML);
 
                callaza_loc_lInsertingProgressMaxValue = CALLAZA_m_GetProgressMaxValue( callaza_loc_dsCodeList
-                                                                                    , callaza_i_alTablesToInsert
+                                                                                    , callaza_a_alTablesToInsert
                                                                                     , callaza_EnumSqlOperation.Insert);
 
                callaza_loc_oRecordset = (Recordset)callaza_i_sboCompany.GetBusinessObject(BoObjectTypes.BoRecordset);
@@ -388,7 +388,7 @@ namespace CALLAZA.Base.CodeListSql
                            }
                        }
 
-                       if ( callaza_i_alTablesToInsert.Contains(callaza_loc_dtTable.TableName) )
+                       if ( callaza_a_alTablesToInsert.Contains(callaza_loc_dtTable.TableName) )
                        {
                            callaza_loc_sSqlHeader = CALLAZA_m_GetSqlInsertHeader(callaza_loc_dtTable);
 
@@ -1125,8 +1125,8 @@ namespace CALLAZA.Base.CodeListSql
 
         /// <summary>
         /// Cuts the table name at its last underscore, but only when that underscore lies past the
-        /// prefix length. With a prefix of length 3, "ABCITEM_1" becomes "ABCITEM", while "ABC_"
-        /// stays unchanged because the underscore sits at index 3, which is not greater than 2.
+        /// prefix length. With a prefix of length 3, "ABCITEM_1" becomes "ABCITEM", while "AB_ABC"
+        /// stays unchanged because the underscore sits at index 2, which is not greater than 2.
         /// </summary>
         private void CALLAZA_m_GetValidTableName(ref string callaza_a_sTableName)
         {

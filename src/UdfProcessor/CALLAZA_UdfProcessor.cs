@@ -25,20 +25,20 @@ namespace CALLAZA.Base.UdfProcessor
             callaza_i_clsBusiness = callaza_a_clsBusiness;
         }
 
-        public void CALLAZA_m_StartUdfProcessing(string callaza_loc_sCodeListUdfPathAndNameXML, string callaza_loc_sCodeListUdfPathAndNameXSD)
+        public void CALLAZA_m_StartUdfProcessing(string callaza_a_sCodeListUdfPathAndNameXML, string callaza_a_sCodeListUdfPathAndNameXSD)
         {
             DataSet callaza_loc_dsCodeListUdfs = null;
 
             try
             {
                 // When the XML file does not exist nothing happens and no message is shown.
-                if (System.IO.File.Exists(callaza_loc_sCodeListUdfPathAndNameXML) == true)
+                if (System.IO.File.Exists(callaza_a_sCodeListUdfPathAndNameXML) == true)
                 {
                     callaza_loc_dsCodeListUdfs = new System.Data.DataSet();
                     // The schema is read first so the UDF table, its child tables and the
                     // relations used by GetChildRows are defined before the data is loaded.
-                    callaza_loc_dsCodeListUdfs.ReadXmlSchema(callaza_loc_sCodeListUdfPathAndNameXSD);
-                    callaza_loc_dsCodeListUdfs.ReadXml(callaza_loc_sCodeListUdfPathAndNameXML);
+                    callaza_loc_dsCodeListUdfs.ReadXmlSchema(callaza_a_sCodeListUdfPathAndNameXSD);
+                    callaza_loc_dsCodeListUdfs.ReadXml(callaza_a_sCodeListUdfPathAndNameXML);
 
                     CALLAZA_m_ProcessCodeListUdf(callaza_loc_dsCodeListUdfs);
                 }
@@ -65,7 +65,7 @@ namespace CALLAZA.Base.UdfProcessor
             string callaza_loc_sUdf = "UDF";
             string callaza_loc_sValidValues = "ValidValues";
             string callaza_loc_sValidValuesDB = "ValidValuesDB";
-            string callaza_loc_sFormatedSearches = "FormId";
+            string callaza_loc_sFormattedSearches = "FormId";
             string callaza_loc_sAliasTables = "AliasTableName";
             string callaza_loc_sQuery = "QueryId";
             bool callaza_loc_bValidValues = false;
@@ -88,7 +88,7 @@ namespace CALLAZA.Base.UdfProcessor
             {
                 // The UDF table must exist in the data set; there is no check for it, unlike the
                 // optional value tables below.
-                System.Data.DataRow[] callaza_rc_drcocrCodeListUdf = callaza_a_dsCodeListUdf.Tables[callaza_loc_sUdf].Select();
+                System.Data.DataRow[] callaza_rc_drcCodeListUdf = callaza_a_dsCodeListUdf.Tables[callaza_loc_sUdf].Select();
                 if (callaza_a_dsCodeListUdf.Tables.Contains(callaza_loc_sValidValues) == true)
                 {
                     callaza_loc_bValidValues = true;
@@ -99,7 +99,7 @@ namespace CALLAZA.Base.UdfProcessor
                 }
                 DataRow[] callaza_rc_drcAliasTables = null;
                 // Pass one: delete existing allowed values for each field in the code list.
-                foreach (DataRow callaza_loc_drrCodeListUdf in callaza_rc_drcocrCodeListUdf)
+                foreach (DataRow callaza_loc_drrCodeListUdf in callaza_rc_drcCodeListUdf)
                 {
                     callaza_loc_sTableName = callaza_loc_drrCodeListUdf["TableName"].ToString();
                     callaza_loc_sFieldName = callaza_loc_drrCodeListUdf["FieldName"].ToString();
@@ -119,13 +119,13 @@ namespace CALLAZA.Base.UdfProcessor
                 // Pass two: for each field either set or remove formatted searches, set or remove
                 // a saved query, or reload the field's allowed values, in that order of
                 // precedence.
-                foreach (DataRow callaza_loc_drrCodeListUdf in callaza_rc_drcocrCodeListUdf)
+                foreach (DataRow callaza_loc_drrCodeListUdf in callaza_rc_drcCodeListUdf)
                 {
                     #region process user value
                     callaza_loc_sTableName = callaza_loc_drrCodeListUdf["TableName"].ToString();
                     callaza_loc_sFieldName = callaza_loc_drrCodeListUdf["FieldName"].ToString();
                     callaza_loc_iFieldId = callaza_i_clsBusiness.CALLAZA_m_GetFieldUID(callaza_loc_sTableName, callaza_loc_sFieldName);
-                    callaza_rc_drcFormId = callaza_loc_drrCodeListUdf.GetChildRows(callaza_loc_sUdf + "_" + callaza_loc_sFormatedSearches);
+                    callaza_rc_drcFormId = callaza_loc_drrCodeListUdf.GetChildRows(callaza_loc_sUdf + "_" + callaza_loc_sFormattedSearches);
                     // Rows with form children are handled as formatted searches only; they skip
                     // both the saved query branch and the allowed value reload.
                     if (callaza_rc_drcFormId.Length != 0)
@@ -188,7 +188,7 @@ namespace CALLAZA.Base.UdfProcessor
                     {
                         // A fresh field metadata object is fetched per field, so allowed values
                         // from one field are never added to another.
-                        callaza_loc_sboUserFieldsMD = (SAPbobsCOM.UserFieldsMD)((SAPbobsCOM.Company)callaza_i_clsBusiness.CALLAZA_p_SboCompany).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserFields);
+                        callaza_loc_sboUserFieldsMD = (SAPbobsCOM.UserFieldsMD)callaza_i_clsBusiness.CALLAZA_p_SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserFields);
                         CALLAZA_m_SetUserFieldsMD(callaza_loc_sboUserFieldsMD, callaza_loc_sTableName, callaza_loc_iFieldId);
                         callaza_loc_sboValidValuesMD = callaza_loc_sboUserFieldsMD.ValidValues;
                         // These flags only record whether the tables exist in the schema at all; a
@@ -213,7 +213,7 @@ namespace CALLAZA.Base.UdfProcessor
                         // same collection before a single update.
                         if (callaza_loc_bValidValuesDB == true)
                         {
-                            #region process Valid Values table
+                            #region process Valid Values DB table
                             DataRow[] callaza_rc_drcValidValuesDB = callaza_loc_drrCodeListUdf.GetChildRows(callaza_loc_sUdf + "_" + callaza_loc_sValidValuesDB);
                             if (callaza_rc_drcValidValuesDB.Length != 0)
                             {
@@ -223,19 +223,19 @@ namespace CALLAZA.Base.UdfProcessor
                                     // Each child row holds a SELECT statement whose result must
                                     // expose columns named Kod and Popis, used as value and
                                     // description.
-                                    CALLAZA_DataSupply callaza_loc_dsSupdataSupply = callaza_i_clsBusiness.CALLAZA_m_GetDataSupply(callaza_loc_drrValidValuesDB["select"].ToString());
+                                    CALLAZA_DataSupply callaza_loc_dsDataSupply = callaza_i_clsBusiness.CALLAZA_m_GetDataSupply(callaza_loc_drrValidValuesDB["select"].ToString());
                                     try
                                     {
-                                        foreach (CALLAZA_Row callaza_loc_rwDataSupply in callaza_loc_dsSupdataSupply.CALLAZA_p_Rows)
+                                        foreach (CALLAZA_Row callaza_loc_rwDataSupply in callaza_loc_dsDataSupply.CALLAZA_p_Rows)
                                         {
                                             CALLAZA_m_SetValidValuesMD(callaza_loc_sboValidValuesMD, callaza_loc_rwDataSupply.CALLAZA_p_Columns["Kod"].CALLAZA_p_Value, callaza_loc_rwDataSupply.CALLAZA_p_Columns["Popis"].CALLAZA_p_Value);
                                         }
                                     }
                                     finally
                                     {
-                                        if (callaza_loc_dsSupdataSupply != null)
+                                        if (callaza_loc_dsDataSupply != null)
                                         {
-                                            callaza_loc_dsSupdataSupply.Dispose();
+                                            callaza_loc_dsDataSupply.Dispose();
                                         }
                                     }
                                 }
@@ -426,7 +426,7 @@ namespace CALLAZA.Base.UdfProcessor
                 // skips the rest and leads to the rollback below.
                 if (callaza_loc_iRes == 0)
                 {
-                    callaza_loc_sboqco = (SAPbobsCOM.QueryCategories)((SAPbobsCOM.Company)callaza_i_clsBusiness.CALLAZA_p_SboCompany).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQueryCategories);
+                    callaza_loc_sboqco = (SAPbobsCOM.QueryCategories)callaza_i_clsBusiness.CALLAZA_p_SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQueryCategories);
                     callaza_loc_bFind = false;
                     callaza_loc_sQuery = "SELECT CategoryId FROM OQCN WHERE U_CALLAZA_CODE='" + callaza_a_sQCode.Substring(0, callaza_loc_iQCodeLength).Replace("'", "''") + "'";
                     callaza_loc_sResult = callaza_i_clsBusiness.CALLAZA_m_GetFirstValueFromRecord(callaza_loc_sQuery);
@@ -442,7 +442,7 @@ namespace CALLAZA.Base.UdfProcessor
                     if (callaza_loc_bFind == false)
                     {
                         callaza_loc_sboqco.Name = callaza_a_sCatName;
-                        ((SAPbobsCOM.Field)callaza_loc_sboUserFlds1.Fields.Item("U_CALLAZA_CODE")).Value = callaza_a_sQCode.Substring(0, callaza_loc_iQCodeLength);
+                        callaza_loc_sboUserFlds1.Fields.Item("U_CALLAZA_CODE").Value = callaza_a_sQCode.Substring(0, callaza_loc_iQCodeLength);
                         callaza_loc_iRes = callaza_loc_sboqco.Add();
                     }
                     else
@@ -460,7 +460,7 @@ namespace CALLAZA.Base.UdfProcessor
                 }
                 if (callaza_loc_iRes == 0)
                 {
-                    callaza_loc_sboqre = (SAPbobsCOM.UserQueries)((SAPbobsCOM.Company)callaza_i_clsBusiness.CALLAZA_p_SboCompany).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserQueries);
+                    callaza_loc_sboqre = (SAPbobsCOM.UserQueries)callaza_i_clsBusiness.CALLAZA_p_SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserQueries);
                     callaza_loc_bFind = false;
                     // The saved query is looked up within its category by the full code, so the
                     // same code under another category counts as a new query.
@@ -478,7 +478,7 @@ namespace CALLAZA.Base.UdfProcessor
                     {
                         callaza_loc_sboqre.QueryCategory = callaza_loc_iCategoryId;
                         callaza_loc_sboqre.QueryDescription = callaza_a_sQName;
-                        ((SAPbobsCOM.Field)callaza_loc_sboUserFlds2.Fields.Item("U_CALLAZA_CODE")).Value = callaza_a_sQCode;
+                        callaza_loc_sboUserFlds2.Fields.Item("U_CALLAZA_CODE").Value = callaza_a_sQCode;
                         callaza_loc_iRes = callaza_loc_sboqre.Add();
                     }
                     else
@@ -510,7 +510,7 @@ namespace CALLAZA.Base.UdfProcessor
                         callaza_loc_sItemId = callaza_a_sFieldName;
                         callaza_loc_sFieldId = "-1";
                     }
-                    callaza_loc_sbofrm = (SAPbobsCOM.FormattedSearches)((SAPbobsCOM.Company)callaza_i_clsBusiness.CALLAZA_p_SboCompany).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oFormattedSearches);
+                    callaza_loc_sbofrm = (SAPbobsCOM.FormattedSearches)callaza_i_clsBusiness.CALLAZA_p_SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oFormattedSearches);
                     callaza_loc_bFind = false;
                     // An existing formatted search is matched by form, item and column, so there
                     // is at most one per such triple as far as this lookup sees.
@@ -534,7 +534,7 @@ namespace CALLAZA.Base.UdfProcessor
                     }
                     callaza_loc_sbofrm.QueryID = callaza_loc_iQueryId;
                     // Form, item and column are only written on Add; on Update the matched record
-                    // keeps them and only the action and query change.
+                    // keeps them and only the action, by-field flag and query change.
                     if (callaza_loc_bFind == false)
                     {
                         callaza_loc_sbofrm.FormID = callaza_a_sFormId;
@@ -609,7 +609,7 @@ namespace CALLAZA.Base.UdfProcessor
             int callaza_loc_iQCodeLength = 7;
             int callaza_loc_iRes = 0;
             bool callaza_loc_bFind = false;
-            bool callaza_loc_bRemove = false;
+            bool callaza_loc_bRemoveFailed = false;
             string callaza_loc_sQuery = "";
             string callaza_loc_sResult;
             int callaza_loc_iCategoryId = 0;
@@ -622,7 +622,7 @@ namespace CALLAZA.Base.UdfProcessor
             try
             {
                 callaza_i_clsBusiness.CALLAZA_p_AddOn.CALLAZA_p_SboCompany.StartTransaction();
-                callaza_loc_sboqco = (SAPbobsCOM.QueryCategories)((SAPbobsCOM.Company)callaza_i_clsBusiness.CALLAZA_p_SboCompany).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQueryCategories);
+                callaza_loc_sboqco = (SAPbobsCOM.QueryCategories)callaza_i_clsBusiness.CALLAZA_p_SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQueryCategories);
                 callaza_loc_bFind = false;
                 callaza_loc_sQuery = "SELECT CategoryId FROM OQCN WHERE U_CALLAZA_CODE='" + callaza_a_sQCode.Substring(0, callaza_loc_iQCodeLength).Replace("'", "''") + "'";
                 callaza_loc_sResult = callaza_i_clsBusiness.CALLAZA_m_GetFirstValueFromRecord(callaza_loc_sQuery);
@@ -637,7 +637,7 @@ namespace CALLAZA.Base.UdfProcessor
                 // committed.
                 if (callaza_loc_iCategoryId != 0)
                 {
-                    callaza_loc_sboqre = (SAPbobsCOM.UserQueries)((SAPbobsCOM.Company)callaza_i_clsBusiness.CALLAZA_p_SboCompany).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserQueries);
+                    callaza_loc_sboqre = (SAPbobsCOM.UserQueries)callaza_i_clsBusiness.CALLAZA_p_SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserQueries);
                     callaza_loc_bFind = false;
                     // All saved queries with this code are fetched, but only those that also load
                     // under the found category are removed.
@@ -645,7 +645,7 @@ namespace CALLAZA.Base.UdfProcessor
                     callaza_loc_dctSearch = callaza_i_clsBusiness.CALLAZA_m_GetDataTable(callaza_loc_sQuery);
                     if (callaza_loc_dctSearch.Rows.Count > 0)
                     {
-                        callaza_loc_sbofrm = (SAPbobsCOM.FormattedSearches)((SAPbobsCOM.Company)callaza_i_clsBusiness.CALLAZA_p_SboCompany).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oFormattedSearches);
+                        callaza_loc_sbofrm = (SAPbobsCOM.FormattedSearches)callaza_i_clsBusiness.CALLAZA_p_SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oFormattedSearches);
                         string callaza_loc_sItemId;
                         string callaza_loc_sFieldId;
                         if (callaza_a_sItemId != "")
@@ -679,12 +679,12 @@ namespace CALLAZA.Base.UdfProcessor
                                             // Failures are accumulated rather than stopping the
                                             // loop, so every removal is tried and any single
                                             // failure rolls the whole set back.
-                                            callaza_loc_bRemove = callaza_loc_bRemove || callaza_loc_iRes != 0;
+                                            callaza_loc_bRemoveFailed = callaza_loc_bRemoveFailed || callaza_loc_iRes != 0;
                                         }
                                     }
                                 }
                                 callaza_loc_iRes = callaza_loc_sboqre.Remove();
-                                callaza_loc_bRemove = callaza_loc_bRemove || callaza_loc_iRes != 0;
+                                callaza_loc_bRemoveFailed = callaza_loc_bRemoveFailed || callaza_loc_iRes != 0;
                             }
                         }
                     }
@@ -692,7 +692,7 @@ namespace CALLAZA.Base.UdfProcessor
 
                 }
                 // Commit only when no removal returned non-zero.
-                if (callaza_loc_bRemove == false)
+                if (callaza_loc_bRemoveFailed == false)
                 {
                     callaza_i_clsBusiness.CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_Commit);
                 }
@@ -757,7 +757,7 @@ namespace CALLAZA.Base.UdfProcessor
                 callaza_i_clsBusiness.CALLAZA_p_AddOn.CALLAZA_p_SboCompany.StartTransaction();
                 if (callaza_loc_iRes == 0)
                 {
-                    callaza_loc_sboqco = (SAPbobsCOM.QueryCategories)((SAPbobsCOM.Company)callaza_i_clsBusiness.CALLAZA_p_SboCompany).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQueryCategories);
+                    callaza_loc_sboqco = (SAPbobsCOM.QueryCategories)callaza_i_clsBusiness.CALLAZA_p_SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQueryCategories);
                     callaza_loc_bFind = false;
                     // The category is identified by the first 7 characters of the query code, so a
                     // shorter code makes Substring throw.
@@ -773,7 +773,7 @@ namespace CALLAZA.Base.UdfProcessor
                     if (callaza_loc_bFind == false)
                     {
                         callaza_loc_sboqco.Name = callaza_a_sCatName;
-                        ((SAPbobsCOM.Field)callaza_loc_sboUserFlds1.Fields.Item("U_CALLAZA_CODE")).Value = callaza_a_sQCode.Substring(0, callaza_loc_iQCodeLength);
+                        callaza_loc_sboUserFlds1.Fields.Item("U_CALLAZA_CODE").Value = callaza_a_sQCode.Substring(0, callaza_loc_iQCodeLength);
                         callaza_loc_iRes = callaza_loc_sboqco.Add();
                     }
                     else
@@ -791,7 +791,7 @@ namespace CALLAZA.Base.UdfProcessor
                 }
                 if (callaza_loc_iRes == 0)
                 {
-                    callaza_loc_sboqre = (SAPbobsCOM.UserQueries)((SAPbobsCOM.Company)callaza_i_clsBusiness.CALLAZA_p_SboCompany).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserQueries);
+                    callaza_loc_sboqre = (SAPbobsCOM.UserQueries)callaza_i_clsBusiness.CALLAZA_p_SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserQueries);
                     callaza_loc_bFind = false;
                     callaza_loc_sQuery = "SELECT IntrnalKey FROM OUQR WHERE QCategory=" + callaza_loc_iCategoryId.ToString() + " AND U_CALLAZA_CODE='" + callaza_a_sQCode.Replace("'", "''") + "'";
                     callaza_loc_sResult = callaza_i_clsBusiness.CALLAZA_m_GetFirstValueFromRecord(callaza_loc_sQuery);
@@ -806,7 +806,7 @@ namespace CALLAZA.Base.UdfProcessor
                     {
                         callaza_loc_sboqre.QueryCategory = callaza_loc_iCategoryId;
                         callaza_loc_sboqre.QueryDescription = callaza_a_sQName;
-                        ((SAPbobsCOM.Field)callaza_loc_sboUserFlds2.Fields.Item("U_CALLAZA_CODE")).Value = callaza_a_sQCode;
+                        callaza_loc_sboUserFlds2.Fields.Item("U_CALLAZA_CODE").Value = callaza_a_sQCode;
                         callaza_loc_iRes = callaza_loc_sboqre.Add();
                     }
                     else
@@ -875,7 +875,7 @@ namespace CALLAZA.Base.UdfProcessor
             int callaza_loc_iQCodeLength = 7;
             int callaza_loc_iRes = 0;
             bool callaza_loc_bFind = false;
-            bool callaza_loc_bRemove = false;
+            bool callaza_loc_bRemoveFailed = false;
             string callaza_loc_sQuery = "";
             string callaza_loc_sResult;
             int callaza_loc_iCategoryId = 0;
@@ -886,7 +886,7 @@ namespace CALLAZA.Base.UdfProcessor
             try
             {
                 callaza_i_clsBusiness.CALLAZA_p_AddOn.CALLAZA_p_SboCompany.StartTransaction();
-                callaza_loc_sboqco = (SAPbobsCOM.QueryCategories)((SAPbobsCOM.Company)callaza_i_clsBusiness.CALLAZA_p_SboCompany).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQueryCategories);
+                callaza_loc_sboqco = (SAPbobsCOM.QueryCategories)callaza_i_clsBusiness.CALLAZA_p_SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oQueryCategories);
                 callaza_loc_bFind = false;
                 callaza_loc_sQuery = "SELECT CategoryId FROM OQCN WHERE U_CALLAZA_CODE='" + callaza_a_sQCode.Substring(0, callaza_loc_iQCodeLength).Replace("'", "''") + "'";
                 callaza_loc_sResult = callaza_i_clsBusiness.CALLAZA_m_GetFirstValueFromRecord(callaza_loc_sQuery);
@@ -901,7 +901,7 @@ namespace CALLAZA.Base.UdfProcessor
                 // committed with nothing changed.
                 if (callaza_loc_iCategoryId != 0)
                 {
-                    callaza_loc_sboqre = (SAPbobsCOM.UserQueries)((SAPbobsCOM.Company)callaza_i_clsBusiness.CALLAZA_p_SboCompany).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserQueries);
+                    callaza_loc_sboqre = (SAPbobsCOM.UserQueries)callaza_i_clsBusiness.CALLAZA_p_SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserQueries);
                     callaza_loc_bFind = false;
                     callaza_loc_sQuery = "SELECT IntrnalKey FROM OUQR WHERE U_CALLAZA_CODE=N'" + callaza_a_sQCode.Replace("'", "''") + "'";
                     callaza_loc_dctQueryList = callaza_i_clsBusiness.CALLAZA_m_GetDataTable(callaza_loc_sQuery);
@@ -917,14 +917,14 @@ namespace CALLAZA.Base.UdfProcessor
                                 callaza_loc_iRes = callaza_loc_sboqre.Remove();
                                 // One failed removal does not stop the others but causes the whole
                                 // transaction to roll back and the last error to be raised.
-                                callaza_loc_bRemove = callaza_loc_bRemove || callaza_loc_iRes != 0;
+                                callaza_loc_bRemoveFailed = callaza_loc_bRemoveFailed || callaza_loc_iRes != 0;
                             }
                         }
                     }
 
 
                 }
-                if (callaza_loc_bRemove == false)
+                if (callaza_loc_bRemoveFailed == false)
                 {
                     callaza_i_clsBusiness.CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_Commit);
                 }
