@@ -27,7 +27,7 @@ namespace CALLAZA.Base.Tests
             Assert.Equal(left + "," + top, form.CALLAZA_p_SboForm.Left + "," + form.CALLAZA_p_SboForm.Top);
         }
 
-        // Job 1: a non-modal form cascades from the main menu window; the place is written into its .srf.
+        // A non-modal form cascades from the main menu window; the place is written into its .srf.
         [Fact]
         public void NonModalFormsCascadeFromTheMainMenuWindow()
         {
@@ -57,7 +57,7 @@ namespace CALLAZA.Base.Tests
             }
         }
 
-        // Job 1: a modal form opens by its parent, whose item events are swallowed until the child closes.
+        // A modal form opens by its parent, whose item events are swallowed until the child closes.
         [Fact]
         public void ModalFormIsPlacedByItsParentAndHoldsItsEvents()
         {
@@ -82,7 +82,7 @@ namespace CALLAZA.Base.Tests
             }
         }
 
-        // Job 1: the loading form is centred and shows the message; an unknown or unattachable form gives the message and null.
+        // The loading form is centred and shows the message; an unknown or unattachable form gives the message and null.
         [Fact]
         public void LoadingFormIsCentredAndAnUnknownFormGivesAMessage()
         {
@@ -104,7 +104,7 @@ namespace CALLAZA.Base.Tests
             }
         }
 
-        // Job 1: with a user profile the forms are used from a per-user copy; old versions' copies are deleted.
+        // With a user profile the forms are used from a per-user copy; old versions' copies are deleted.
         [Fact]
         public void UserFormsAreCachedInTheProfile()
         {
@@ -144,7 +144,7 @@ namespace CALLAZA.Base.Tests
             }
         }
 
-        // Job 2: the add-on's menu is loaded into the client and a click reaches its handler.
+        // The add-on's menu is loaded into the client and a click reaches its handler.
         [Fact]
         public void MenuIsLoadedAndAClickReachesIt()
         {
@@ -159,7 +159,7 @@ namespace CALLAZA.Base.Tests
             }
         }
 
-        // Job 2: extended menu, refresh, delete, and a menu the loader does not know.
+        // Extended menu, refresh, delete, and a menu the loader does not know.
         [Fact]
         public void MenuExtendRefreshDeleteAndUnknown()
         {
@@ -190,7 +190,7 @@ namespace CALLAZA.Base.Tests
             }
         }
 
-        // Job 3: the client's menu, item, data and right-click events reach the tracked form.
+        // The client's menu, item, data and right-click events reach the tracked form.
         [Fact]
         public void ClientEventsReachTheTrackedForm()
         {
@@ -213,7 +213,7 @@ namespace CALLAZA.Base.Tests
             }
         }
 
-        // Job 3: events of the client's own forms ("F_...") pass through to the client, or go to the SAP-form wrapper once there is one.
+        // Events of the client's own forms ("F_...") pass through to the client, or go to the SAP-form wrapper once there is one.
         [Fact]
         public void ClientFormEventsGoToTheSapFormWrapper()
         {
@@ -239,7 +239,7 @@ namespace CALLAZA.Base.Tests
             }
         }
 
-        // Job 3: a language change moves the forms and report folders to the new language.
+        // A language change moves the forms and report folders to the new language.
         [Fact]
         public void LanguageChangeMovesTheFormsAndReports()
         {
@@ -254,7 +254,7 @@ namespace CALLAZA.Base.Tests
             }
         }
 
-        // Job 3: in DEBUGDF mode every menu event is traced; menu 523 writes the start marker before each.
+        // In DEBUGDF mode every menu event is traced; menu 523 writes the start marker before each.
         [Fact]
         public void DebugModeTracesMenuEvents()
         {

@@ -180,10 +180,9 @@ namespace CALLAZA.Base.Tests
                 Thread.Sleep(50);
                 try
                 {
-                    foreach (System.Windows.Forms.Form f in new List<System.Windows.Forms.Form>(System.Windows.Forms.Application.OpenForms.Cast()))
+                    foreach (System.Windows.Forms.Form form in new List<System.Windows.Forms.Form>(System.Windows.Forms.Application.OpenForms.Cast()))
                     {
-                        if (!f.Visible || done.Contains(f)) continue;
-                        System.Windows.Forms.Form form = f;
+                        if (!form.Visible || done.Contains(form)) continue;
                         if (form.GetType().Name == "MessageBoxForm")
                         {
                             done.Add(form);

@@ -11,7 +11,7 @@ namespace SAPbobsCOM
 {
     public class Company
     {
-        // The system tables the project's SQL and the metadata objects use (see DESIGN.md).
+        // The system tables the project's SQL and the metadata objects use.
         const string Schema = @"
 CREATE TABLE IF NOT EXISTS OADM(DateFormat INTEGER, DateSep TEXT, TimeFormat INTEGER, ThousSep TEXT, DecSep TEXT, AddID TEXT);
 INSERT INTO OADM SELECT 1, '.', 0, ' ', ',', '' WHERE NOT EXISTS (SELECT 1 FROM OADM);

@@ -116,8 +116,7 @@ namespace SAPbouiCOM
             doc.LoadXml(XmlStr);
             foreach (XmlElement x in doc.SelectNodes("/Application/forms/action[@type='add']/form"))
             {
-                Form f = new Form(this, x);
-                Forms.Add(f);
+                Forms.Add(new Form(this, x));
             }
             foreach (XmlElement a in doc.SelectNodes("/Application/Menus/action"))
             {
