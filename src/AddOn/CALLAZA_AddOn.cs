@@ -2319,11 +2319,11 @@ namespace CALLAZA.Base.AddOn
         protected bool CALLAZA_m_CompanyTestConnectivity()
         {
             bool callaza_l_bOK = false;
-            int callaza_l_numRepet = 180;
+            int callaza_l_numRepeat = 180;
 
             try
             {
-                for (int callaza_l_int = 1; callaza_l_int <= callaza_l_numRepet; callaza_l_int++)
+                for (int callaza_l_int = 1; callaza_l_int <= callaza_l_numRepeat; callaza_l_int++)
                 {
                     try
                     {
@@ -2335,7 +2335,7 @@ namespace CALLAZA.Base.AddOn
                     }
                     catch (Exception callaza_l_e1)
                     {
-                        if (callaza_l_int < callaza_l_numRepet)
+                        if (callaza_l_int < callaza_l_numRepeat)
                         {
                             Thread.Sleep(1000);
                         }
@@ -2363,7 +2363,7 @@ namespace CALLAZA.Base.AddOn
         public bool CALLAZA_m_TestCompany(DataSet callaza_a_dsCompanyDataSet)
         {
             bool callaza_l_bOK = true;
-            UserTable callaza_l_clsUserTables = null;
+            UserTable callaza_l_clsUserTable = null;
             SAPbobsCOM.Field callaza_l_clsFields = null;
             ArrayList callaza_l_arlUserFields = null;
             string callaza_l_sTable = "";
@@ -2397,8 +2397,8 @@ namespace CALLAZA.Base.AddOn
                             // and the last one in finally.
                             if (callaza_l_sTable.IndexOf(callaza_i_sPrefixNamespace) != -1 || (callaza_i_sPrefixNamespace2 != "" && callaza_l_sTable.IndexOf(callaza_i_sPrefixNamespace2) != -1))
                             {
-                                if (callaza_l_clsUserTables != null && Marshal.IsComObject(callaza_l_clsUserTables)) Marshal.ReleaseComObject(callaza_l_clsUserTables);
-                                callaza_l_clsUserTables = callaza_i_sboCompany.UserTables.Item(callaza_l_sTable);
+                                if (callaza_l_clsUserTable != null && Marshal.IsComObject(callaza_l_clsUserTable)) Marshal.ReleaseComObject(callaza_l_clsUserTable);
+                                callaza_l_clsUserTable = callaza_i_sboCompany.UserTables.Item(callaza_l_sTable);
                             }
                             DataRelationCollection callaza_l_drelChildRelations = callaza_l_drcTabl.Table.ChildRelations;
                             if (callaza_l_drelChildRelations.Count > 0)
@@ -2442,10 +2442,10 @@ namespace CALLAZA.Base.AddOn
                     if (Marshal.IsComObject(callaza_l_clsFields)) Marshal.ReleaseComObject(callaza_l_clsFields);
                     callaza_l_clsFields = null;
                 }
-                if (callaza_l_clsUserTables != null)
+                if (callaza_l_clsUserTable != null)
                 {
-                    if (Marshal.IsComObject(callaza_l_clsUserTables)) Marshal.ReleaseComObject(callaza_l_clsUserTables);
-                    callaza_l_clsUserTables = null;
+                    if (Marshal.IsComObject(callaza_l_clsUserTable)) Marshal.ReleaseComObject(callaza_l_clsUserTable);
+                    callaza_l_clsUserTable = null;
                 }
             }
             return callaza_l_bOK;
