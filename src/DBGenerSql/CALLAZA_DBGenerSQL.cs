@@ -1077,14 +1077,11 @@ namespace CALLAZA.Base.DBGenerSql
                     if (callaza_l_bFirst)
                     {
                         // Vytvoreni uzivatelske procedury
-                        if (callaza_l_drRow.Length > 0)
-                        {
-                            CALLAZA_m_CreateDBObject("P", callaza_l_sProcedure, callaza_l_sProcedureContent, "");
+                        CALLAZA_m_CreateDBObject("P", callaza_l_sProcedure, callaza_l_sProcedureContent, "");
 
-                            // The success message is set only when no exception occurred, because
-                            // any failure in CreateDBObject jumps to the catch below.
-                            callaza_l_sProcessMessage = CALLAZA_m_AlignMessage("{" + callaza_l_sProcedure + "}" + callaza_i_sDistance + callaza_i_sGenOK, callaza_i_sDistance);
-                        }
+                        // The success message is set only when no exception occurred, because
+                        // any failure in CreateDBObject jumps to the catch below.
+                        callaza_l_sProcessMessage = CALLAZA_m_AlignMessage("{" + callaza_l_sProcedure + "}" + callaza_i_sDistance + callaza_i_sGenOK, callaza_i_sDistance);
 
                         // Navyseni citace
                         callaza_a_iIncrementCount += 1;
@@ -1182,12 +1179,9 @@ namespace CALLAZA.Base.DBGenerSql
                     if (callaza_l_bFirst)
                     {
                         // Vytvoreni systemove funkce
-                        if (callaza_l_drRow.Length > 0)
-                        {
-                            CALLAZA_m_CreateDBObject("F", callaza_l_sFunction, callaza_l_sFunctionContent, "");
+                        CALLAZA_m_CreateDBObject("F", callaza_l_sFunction, callaza_l_sFunctionContent, "");
 
-                            callaza_l_sProcessMessage = CALLAZA_m_AlignMessage("{" + callaza_l_sFunction + "}" + callaza_i_sDistance + callaza_i_sGenOK, callaza_i_sDistance);
-                        }
+                        callaza_l_sProcessMessage = CALLAZA_m_AlignMessage("{" + callaza_l_sFunction + "}" + callaza_i_sDistance + callaza_i_sGenOK, callaza_i_sDistance);
 
                         // Navyseni citace
                         callaza_a_iIncrementCount += 1;
@@ -1270,12 +1264,9 @@ namespace CALLAZA.Base.DBGenerSql
 
                     callaza_l_sInsertingCurrentMessage = callaza_l_sIndex;
                     // Vytvoreni uzivatelskeho indexu
-                    if (callaza_l_drRow.Length > 0)
-                    {
-                        CALLAZA_m_CreateDBObject("I", callaza_l_sIndex, callaza_l_sIndexContent, callaza_l_sTable);
+                    CALLAZA_m_CreateDBObject("I", callaza_l_sIndex, callaza_l_sIndexContent, callaza_l_sTable);
 
-                        callaza_l_sProcessMessage = CALLAZA_m_AlignMessage("{" + callaza_l_sIndex + "}" + callaza_i_sDistance + callaza_i_sGenOK, callaza_i_sDistance);
-                    }
+                    callaza_l_sProcessMessage = CALLAZA_m_AlignMessage("{" + callaza_l_sIndex + "}" + callaza_i_sDistance + callaza_i_sGenOK, callaza_i_sDistance);
 
                     // Navyseni citace
                     callaza_a_iIncrementCount += 1;
